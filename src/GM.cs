@@ -65,7 +65,7 @@ public class GM : MonoBehaviour {
     public Text questionText;
 
     public LockGameManager lockGameManager;
-	public Player lockGamePlayer;
+	public TalroDor.StopTheLock.Player lockGamePlayer;
     
     public CanvasManager daggerGameCanvas;
     public DaggerGameManager daggerGameManager;

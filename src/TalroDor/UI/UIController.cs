@@ -1,0 +1,48 @@
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TalroDor.UI
+{
+    /// <summary>
+    /// The skill game's menu texts: the in-game score, the last score and the best.
+    /// </summary>
+    public class UIController : MonoBehaviour
+    {
+        public Text scoreIngame;
+        public Text textLast;
+        public Text textBest;
+        public GameObject buttonShare;
+
+        public void SetBestText(int best)
+        {
+            textBest.text = "LEVEL: " + best.ToString();
+        }
+
+        /// <summary>
+        /// Fades the menu texts in over half a second.
+        /// </summary>
+        public void DOAnimIN()
+        {
+            textLast.SetAlphaZero();
+            textBest.SetAlphaZero();
+            textLast.DOFade(1f, .5f);
+            textBest.DOFade(1f, .5f);
+        }
+
+        public void HideVerySimpleShare()
+        {
+            buttonShare.SetActive(false);
+        }
+    }
+
+    static class TextAlpha
+    {
+        public static void SetAlphaZero(this Text text)
+        {
+            Color c = text.color;
+            c.a = 0f;
+            text.color = c;
+        }
+    }
+}

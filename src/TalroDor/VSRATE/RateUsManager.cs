@@ -1,0 +1,53 @@
+using UnityEngine;
+
+namespace TalroDor.VSRATE
+{
+    /// <summary>
+    /// The rating windows: shown or hidden from the buttons, the store page and the feedback
+    /// e-mail. Sits on the object that holds the windows.
+    /// </summary>
+    public class RateUsManager : MonoBehaviour
+    {
+        static RateUsManager instance;
+
+        public GameObject rateUsWindows;
+        public string storeURL = "market://details?id=";
+        public string email = "support@example.com";
+        public string emailSubject = "Feedback";
+
+        void Awake()
+        {
+            instance = this;
+        }
+
+        public static void ShowRateUs(bool show)
+        {
+            instance.rateUsWindows.SetActive(show);
+        }
+
+        public static bool RateUsIsVisible()
+        {
+            return instance.rateUsWindows.activeSelf;
+        }
+
+        public static void ShowRateUsWindows()
+        {
+            ShowRateUs(true);
+        }
+
+        public static void HideRateUsWindows()
+        {
+            ShowRateUs(false);
+        }
+
+        public static void OpenRateUsURL()
+        {
+            Application.OpenURL(instance.storeURL + Application.identifier);
+        }
+
+        public static void SendEmail()
+        {
+            Application.OpenURL("mailto:" + instance.email + "?subject=" + System.Uri.EscapeDataString(instance.emailSubject));
+        }
+    }
+}
