@@ -29,7 +29,7 @@ namespace UnityEngine
         internal static float delta;
         internal static readonly Stopwatch clock = Stopwatch.StartNew();
         public static int frameCount { get; private set; }
-        public static bool quitRequested { get; internal set; }
+        public static bool quitRequested { get; set; }
 
         static Phase phase = Phase.None;
         static List<Component> awakeQueue = new List<Component>();
@@ -38,6 +38,11 @@ namespace UnityEngine
         static int pendingScene = -1;
         static bool inFrame;
         static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
+
+        /// <summary>Called after every frame; the host prints what changed on screen.</summary>
+        public static Action afterFrame;
+        /// <summary>The objects of the loaded scene, in the order they were made.</summary>
+        public static IEnumerable<GameObject> SceneObjects { get { return objects.ToList(); } }
 
         public static void Print(string line) { Out.WriteLine(line); Out.Flush(); }
 
@@ -233,6 +238,7 @@ namespace UnityEngine
             EndOfFrame();
             inFrame = false;
             if (pendingScene >= 0) { int s = pendingScene; pendingScene = -1; LoadNow(s); }
+            if (afterFrame != null) afterFrame();
         }
 
         /// <summary>Runs frames for the given seconds of real time at the target frame rate.</summary>
