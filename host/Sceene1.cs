@@ -206,7 +206,7 @@ public static class Sceene1
         mgm.buttonBuyUpg2 = UpgradeButton("2", practicePages._container);
         mgm.buttonBuyUpg3 = UpgradeButton("3", practicePages._container);
         mgm.buttonBuyUpg4 = UpgradeButton("4", practicePages._container);
-        tut.tutorialEndLine = 25;
+        tut.tutorialEndLine = 45;
 
         // ---------------------------------------------------------------- the dexterity game
         UIController ui = Add<UIController>("UIController", null);

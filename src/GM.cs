@@ -118,6 +118,7 @@ public class GM : MonoBehaviour {
         PlayerPrefs.SetInt("SAVED_LINE_" + gm.storyID, respawnChapterLine + 1);
         PlayerPrefs.SetInt("SAVED_CHAPTER_" + gm.storyID, respawnChapterLine);
         gm.sm.panelGameOver.SetActive(false);
+        gm.respawn = true;
 
         StartCoroutine(RespawnScene());
 	}

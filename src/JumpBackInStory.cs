@@ -22,16 +22,17 @@ public class JumpBackInStory : MonoBehaviour {
     {
         GM.gm.sm.PlayClickSoundOnClick();
         buttonText = (this.gameObject.GetComponentInChildren<Text>().text).ToString();
-        // Markers are stored as "&1#" or "&2#" followed by the button text. IndexOf returns -1
-        // when the marker isn't found, and a match at index 0 is also ignored by the checks below.
-        int firstLinkPosition = Array.IndexOf(GM.gm.tm.textLines, "&1#" + buttonText);
-        int secondLinkPosition = Array.IndexOf(GM.gm.tm.textLines, "&2#" + buttonText);
+        // Markers are stored as "&1#" or "&2#" followed by the button text, or by "short$long" where
+        // the reply shows the long text. -1 means the marker isn't found, and a match at index 0 is
+        // also ignored by the checks below.
+        int firstLinkPosition = Array.FindIndex(GM.gm.tm.textLines, l => l == "&1#" + buttonText || l.StartsWith("&1#") && l.EndsWith("$" + buttonText));
+        int secondLinkPosition = Array.FindIndex(GM.gm.tm.textLines, l => l == "&2#" + buttonText || l.StartsWith("&2#") && l.EndsWith("$" + buttonText));
         
         // If a first-option marker matches, the second one is cleared, so the first option wins
         // when both exist.
         if (firstLinkPosition > 0)
         {
-            PlayerPrefs.SetInt("SAVED_LINE_" + GM.gm.storyID, firstLinkPosition - 1);
+            PlayerPrefs.SetInt("SAVED_CHAPTER_" + GM.gm.storyID, firstLinkPosition - 1);
             PlayerPrefs.DeleteKey((firstLinkPosition + 3) + "_LINE_BUTTON_" + GM.gm.storyID);
             secondLinkPosition = 0;
         }
@@ -41,7 +42,7 @@ public class JumpBackInStory : MonoBehaviour {
             // The offsets differ per option: the first rewinds one line before its marker, and the
             // second rewinds three. Each also deletes the saved button state at a different
             // offset.
-            PlayerPrefs.SetInt("SAVED_LINE_" + GM.gm.storyID, secondLinkPosition - 3);
+            PlayerPrefs.SetInt("SAVED_CHAPTER_" + GM.gm.storyID, secondLinkPosition - 3);
             PlayerPrefs.DeleteKey((secondLinkPosition + 1) + "_LINE_BUTTON_" + GM.gm.storyID);
             firstLinkPosition = 0;
         }

@@ -1457,7 +1457,9 @@ public class TextBoxManager : MonoBehaviour
 		// past the array.
 		notificationManager.notificationMessage = textLines[currentLine + 1];
 
-		if(GM.gm.sm.notificationEnabled)
+		// A wait that was running when the game closed keeps its end time and its notification.
+		bool resumed = PlayerPrefs.GetInt("IS_WAITING_" + GM.gm.storyID, 0) == 1;
+		if(GM.gm.sm.notificationEnabled && !resumed)
 		{
 			notificationManager.NotificaionOnWaitBox();
 		}
@@ -1467,8 +1469,11 @@ public class TextBoxManager : MonoBehaviour
 		headerStatusText.GetComponent<Text>().text = string.Empty;
 		headerStatusText.SetActive(false);
 
-		PlayerPrefs.SetString("NOTIFICATION_SET_TIME_" + GM.gm.storyID, DateTime.Now.AddSeconds(gameWaitSecs).ToBinary().ToString());
-		PlayerPrefs.SetString("NOTIFICATION_SET_LASTACTIVE_TIME_" + GM.gm.storyID, DateTime.Now.ToBinary().ToString());
+		if (!resumed)
+		{
+			PlayerPrefs.SetString("NOTIFICATION_SET_TIME_" + GM.gm.storyID, DateTime.Now.AddSeconds(gameWaitSecs).ToBinary().ToString());
+			PlayerPrefs.SetString("NOTIFICATION_SET_LASTACTIVE_TIME_" + GM.gm.storyID, DateTime.Now.ToBinary().ToString());
+		}
 
 		InvokeRepeating("CheckTimeDifference", 2.0f, 2.0f);
 

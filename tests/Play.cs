@@ -27,6 +27,34 @@ public static class Play
         return save;
     }
 
+    /// <summary>Starts on a save that stands at the given chapter of a story, as the game leaves it.</summary>
+    public static string StartAt(string chapter, string story = "1")
+    {
+        string save = NewSave();
+        PlayerPrefs.SetPath(save);
+        PlayerPrefs.SetString("PLAYED_STORY", story);
+        PlayerPrefs.SetInt("SAVED_LINE_" + story, 1);
+        PlayerPrefs.SetInt("SAVED_CHAPTER_" + story, Line("%" + chapter, story));
+        PlayerPrefs.Save();
+        return Start(save);
+    }
+
+    public static int Line(string line, string story = "1")
+    {
+        return Array.IndexOf(Resources.Load<TextAsset>("Stories/Story" + story).text.Split('\n'), line);
+    }
+
+    public static void UntilButtons(string buttons)
+    {
+        Until(() => Game.Buttons() == buttons);
+    }
+
+    public static string LastChat()
+    {
+        var chat = Game.ChatLines();
+        return chat[chat.Count - 1];
+    }
+
     /// <summary>Runs frames of dt seconds until the condition holds; fails after maxSeconds of game time.</summary>
     public static void Until(Func<bool> condition, float maxSeconds = 120f, float dt = 0.25f)
     {
