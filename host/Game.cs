@@ -31,6 +31,7 @@ public static class Game
         UnityWebRequest.AddHost("onesignal.com", oneSignal);
         Sceene1.withRobot = robot;
         Engine.SetExecutionOrder(typeof(GM), -100);
+        Engine.SetExecutionOrder(typeof(TextBoxManager), 10);
         if (!sceneAdded) Engine.AddScene("Sceene1", Sceene1.Build);
         sceneAdded = true;
         seen.Clear();

@@ -52,7 +52,7 @@ public static class Play
     public static string LastChat()
     {
         var chat = Game.ChatLines();
-        return chat[chat.Count - 1];
+        return chat.Count == 0 ? string.Empty : chat[chat.Count - 1];
     }
 
     /// <summary>Runs frames of dt seconds until the condition holds; fails after maxSeconds of game time.</summary>

@@ -257,14 +257,17 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The scene's scripts in execution order, then in the order they were made.</summary>
         static List<MonoBehaviour> Behaviours()
         {
             List<MonoBehaviour> list = new List<MonoBehaviour>();
             foreach (GameObject go in objects.ToList())
                 foreach (Component c in go.components)
                     if (c is MonoBehaviour mb) list.Add(mb);
-            return list;
+            return list.OrderBy(Order).ToList();
         }
+
+        static int Order(Component c) { return order.TryGetValue(c.GetType(), out int o) ? o : 0; }
 
         static void EndOfFrame()
         {
@@ -328,7 +331,7 @@ namespace UnityEngine
             finally
             {
                 phase = Phase.Awaking;
-                List<Component> queue = awakeQueue.OrderBy(c => order.TryGetValue(c.GetType(), out int o) ? o : 0).ToList();
+                List<Component> queue = awakeQueue.OrderBy(Order).ToList();
                 foreach (Component c in queue)
                     if (!c.destroyed && c.gameObject.activeInHierarchy) Awake(c);
                 phase = Phase.None;
