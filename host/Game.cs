@@ -1,5 +1,6 @@
 // Plays Unity's part for the game: sets up the save file, the OneSignal REST replacement and the
 // build list, loads Sceene1, and describes what the screen shows.
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -128,6 +129,8 @@ public static class Game
         string open = string.Join(" ", Enumerable.Range(1, 13).Where(i => PlayerPrefs.GetInt("MAP_LOCATION" + i + "_OPEN") == 2));
         if (open != string.Empty) state.Add("map: open " + open + ", player at " + PlayerPrefs.GetInt("PLAYER_AT_LOCATION"));
         if (tm.blinking.GetComponent<Image>().enabled) state.Add("blinking");
+        TalroDor.SpringPong.DexterityGameManager dgm = GM.gm.dexterityGameManager;
+        if (dgm.player.gameObject.activeInHierarchy) state.Add("dexterity score " + dgm.textScore.text);
         return string.Join("\n", state);
     }
 
@@ -147,6 +150,10 @@ public static class Game
         if (tm.activeTypingGif && tm.gameView) lines.Add("  (typing...)");
         if (tm.waitBox.activeInHierarchy) lines.Add("  (waiting...)");
         lines.AddRange(State().Split('\n').Where(l => l != string.Empty));
+        TalroDor.SpringPong.DexterityGameManager dgm = GM.gm.dexterityGameManager;
+        if (dgm.player.gameObject.activeInHierarchy)
+            lines.Add("dexterity: ball " + dgm.player.GetComponent<TalroDor.SpringPong.DotBase>().color + " at y " + dgm.player.position.y.ToString("0.0")
+                + ", middle up " + (Math.Abs(dgm.dotUpBlue.position.x) < .01f ? "Blue" : "Pink") + " / down " + (Math.Abs(dgm.dotDownPink.position.x) < .01f ? "Pink" : "Blue"));
         lines.Add("buttons: " + Buttons());
         if (tm.loadPreviousMessagesButton.activeInHierarchy) lines.Add("button: [Load previous messages]");
         lines.Add("open: " + string.Join(", ", Engine.SceneObjects

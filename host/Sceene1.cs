@@ -193,11 +193,15 @@ public static class Sceene1
         mgm._dexterityGame = gm.dexterityGamePanel = GamePanel("panelDexterityGame", canvas);
         gm.dexterityGamePanel.AddComponent<Animator>();
         mgm._puzzleGame = gm.puzzleGamePanel = GamePanel("panelPuzzleGame", canvas);
-        mgm.buttonGiveUp = Obj("ButtonGiveUp", canvas, false, typeof(Image));
+        mgm.buttonGiveUp = Obj("ButtonGiveUp", canvas, false, typeof(Image), typeof(Button));
+        mgm.buttonGiveUp.GetComponent<Button>().onClick.AddListener(mgm.OnGiveUpClick);
+        sm.panelLevelCleared = Obj("panelLevelCleared", canvas, false);
+        Obj("ButtonContinue", sm.panelLevelCleared.transform, true, typeof(Button)).GetComponent<Button>().onClick.AddListener(mgm.OnLevelClearedContinueClick);
         gm.lockGameManager = mgm._lockPickGame.AddComponent<LockGameManager>();
         gm.lockGamePlayer = Add<LockPlayer>("LockPick", mgm._lockPickGame.transform);
         gm.daggerGameManager = mgm._daggerGame.AddComponent<DaggerGameManager>();
         gm.daggerGameCanvas = mgm._daggerGame.AddComponent<CanvasManager>();
+        gm.daggerGameCanvas.cameraAnimator = mgm._daggerGame.AddComponent<Animator>();
         gm.levelManager = Add<LevelManager>("DaggerLevel", mgm._daggerGame.transform);
         gm.buttonPreviousDagger = Obj("ButtonPreviousDagger", mgm._daggerGame.transform, true, typeof(Image));
         gm.buttonNextDagger = Obj("ButtonNextDagger", mgm._daggerGame.transform, true, typeof(Image));
@@ -213,7 +217,8 @@ public static class Sceene1
         DexterityGameManager dgm = gm.dexterityGameManager = Add<DexterityGameManager>("DexterityGameManager", null);
         dgm.gameObject.AddComponent<AudioSource>();
         gm.dexterityGameUIController = ui;
-        dgm.buttonStart = gm.buttonStartDexGame = Obj("ButtonStartDexGame", mgm._dexterityGame.transform, true, typeof(Image));
+        dgm.buttonStart = gm.buttonStartDexGame = Obj("ButtonStartDexGame", mgm._dexterityGame.transform, true, typeof(Image), typeof(Button));
+        gm.buttonStartDexGame.GetComponent<Button>().onClick.AddListener(ui.OnStartClick);
         gm.buttonPreviousDexterity = Obj("ButtonPreviousDexterity", mgm._dexterityGame.transform, false, typeof(Image));
         gm.buttonNextDexterity = Obj("ButtonNextDexterity", mgm._dexterityGame.transform, false, typeof(Image));
         dgm.colorPink = new Color(1f, .4f, .7f);

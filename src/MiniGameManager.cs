@@ -179,6 +179,16 @@ public class MiniGameManager : MonoBehaviour
         GM.gm.sm.SetHearthsOnAllPanels();
     }
 
+    /// <summary>
+    /// The game panel's close button.
+    /// </summary>
+    public void OnCloseMiniGameClick()
+    {
+        GM.gm.sm.PlayClickSoundOnClick();
+        MiniGamePanel(miniGameNumber).SetActive(false);
+        backgroundOverlay.SetActive(false);
+    }
+
     public void ShowLevelClearedOverlay()
     {
         _CanvasOverlay.SetActive(true);

@@ -24,17 +24,24 @@ public static class Play
         Engine.Out = output;
         Engine.quitRequested = false;
         Game.Start(save, false);
+        Engine.Step(0.02f);
         return save;
     }
 
     /// <summary>Starts on a save that stands at the given chapter of a story, as the game leaves it.</summary>
-    public static string StartAt(string chapter, string story = "1")
+    public static string StartAt(string chapter, string story = "1", Action before = null)
     {
         string save = NewSave();
         PlayerPrefs.SetPath(save);
         PlayerPrefs.SetString("PLAYED_STORY", story);
-        PlayerPrefs.SetInt("SAVED_LINE_" + story, 1);
+        PlayerPrefs.SetInt("SAVED_LINE_" + story, Line("%" + chapter, story));
         PlayerPrefs.SetInt("SAVED_CHAPTER_" + story, Line("%" + chapter, story));
+        // The way there: the first choice's left button and the riddle answered right.
+        PlayerPrefs.SetInt(Line("->Cliffs") + "_LINE_BUTTON_1", 1);
+        int question = Line("+Question$What has keys but opens no locks?$piano$a piano$keyboard");
+        PlayerPrefs.SetString(question + "_PLAYER_ANSWER_STRING_1", "piano");
+        PlayerPrefs.SetInt(question + "_ANSWER_1", 1);
+        if (before != null) before();
         PlayerPrefs.Save();
         return Start(save);
     }
@@ -77,5 +84,33 @@ public static class Play
         if (method == null) target.GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         else target.SendMessage(method, arg);
         Engine.Step(0.02f);
+        Assert.Empty(Engine.errors);
+    }
+
+    /// <summary>
+    /// Plays the dexterity round under way as a player would: taps whenever the middle dot of the
+    /// row the ball is heading for does not match the ball (or, to lose, whenever it does).
+    /// </summary>
+    public static void PlayDexterity(bool win)
+    {
+        TalroDor.SpringPong.DexterityGameManager dgm = GM.gm.dexterityGameManager;
+        Until(() => dgm.isStarted);
+        float lastY = dgm.player.position.y, calm = 0f;
+        while (dgm.isStarted)
+        {
+            float y = dgm.player.position.y;
+            bool up = y >= lastY;
+            lastY = y;
+            bool blueInMiddle = Math.Abs((up ? dgm.dotUpBlue : dgm.dotDownBlue).position.x) < .01f;
+            bool match = (dgm.player.GetComponent<TalroDor.SpringPong.DotBase>().color == TalroDor.SpringPong.DotColor.Blue) == blueInMiddle;
+            if (calm <= 0f && match != win)
+            {
+                Input.Tap(new Vector2(100, 100));
+                calm = .1f;
+            }
+            calm -= .02f;
+            Engine.Step(.02f);
+        }
+        Assert.Empty(Engine.errors);
     }
 }

@@ -56,13 +56,7 @@ public class StoryFlowTests
     [Fact]
     public void InFastModeAWaitIsOnlyABubble()
     {
-        string save = Play.NewSave();
-        PlayerPrefs.SetPath(save);
-        PlayerPrefs.SetInt("FASTMODE", 2);
-        PlayerPrefs.SetInt("SAVED_LINE_1", 1);
-        PlayerPrefs.SetInt("SAVED_CHAPTER_1", Play.Line("%Mira"));
-        PlayerPrefs.Save();
-        Play.Start(save);
+        Play.StartAt("Mira", before: () => PlayerPrefs.SetInt("FASTMODE", 2));
 
         Play.Until(() => Play.LastChat() == "character 3 (avatar): Voltar! You are late again.");
         Assert.Contains("wait: [ Away for 5 Seconds ]", Game.ChatLines());

@@ -53,8 +53,7 @@ public class StoryTests
 
     static void AnswerTheRiddle(string answer)
     {
-        Play.StartAt("Mira");
-        PlayerPrefs.SetInt("FASTMODE", 2);
+        Play.StartAt("Mira", before: () => PlayerPrefs.SetInt("FASTMODE", 2));
         Play.UntilButtons("[Answer question!]");
         Play.Click("ButtonOneOption");
         Assert.Equal("What has keys but opens no locks?", GM.gm.questionText.text);

@@ -23,6 +23,7 @@ namespace UnityEngine
 
         internal static List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> destroyQueue = new List<Object>();
+        internal static readonly List<KeyValuePair<Object, double>> destroyLater = new List<KeyValuePair<Object, double>>();
         internal static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         internal static readonly List<Coroutine> running = new List<Coroutine>();
         internal static double now;
@@ -271,6 +272,8 @@ namespace UnityEngine
 
         static void EndOfFrame()
         {
+            destroyQueue.AddRange(destroyLater.Where(d => d.Value <= now).Select(d => d.Key));
+            destroyLater.RemoveAll(d => d.Value <= now);
             foreach (Object o in destroyQueue.ToList())
             {
                 if (o is GameObject go)

@@ -32,7 +32,11 @@ namespace UnityEngine
 
         /// <summary>Destruction waits for the end of the frame, as in Unity.</summary>
         public static void Destroy(Object obj) { if (Alive(obj)) Engine.destroyQueue.Add(obj); }
-        public static void Destroy(Object obj, float t) { Destroy(obj); }
+        public static void Destroy(Object obj, float t)
+        {
+            if (t <= 0f) Destroy(obj);
+            else if (Alive(obj)) Engine.destroyLater.Add(new KeyValuePair<Object, double>(obj, Engine.now + t));
+        }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;

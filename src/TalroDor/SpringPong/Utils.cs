@@ -16,13 +16,13 @@ namespace TalroDor.SpringPong
         }
 
         /// <summary>
-        /// Keeps the higher of the stored best and the given score.
+        /// The score counts down, so the best is the fewest bounces left at the end of a round.
         /// </summary>
-        public static void SetBest(int best)
+        public static void SetBest(int left)
         {
-            if (best > GetBest())
+            if (!PlayerPrefs.HasKey("DEX_BEST") || left < GetBest())
             {
-                PlayerPrefs.SetInt("DEX_BEST", best);
+                PlayerPrefs.SetInt("DEX_BEST", left);
             }
         }
 

@@ -1,6 +1,7 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.UI;
+using TalroDor.SpringPong;
 
 namespace TalroDor.UI
 {
@@ -28,6 +29,18 @@ namespace TalroDor.UI
             textBest.SetAlphaZero();
             textLast.DOFade(1f, .5f);
             textBest.DOFade(1f, .5f);
+        }
+
+        /// <summary>
+        /// The start button: the dots and the ball fade in and the round starts.
+        /// </summary>
+        public void OnStartClick()
+        {
+            DexterityGameManager dgm = GM.gm.dexterityGameManager;
+            GM.gm.sm.PlayClickSoundOnClick();
+            GM.gm.buttonStartDexGame.SetActive(false);
+            dgm.OnUIAnimOutStarted();
+            dgm.DoFadeIn(dgm.DOStart);
         }
 
         public void HideVerySimpleShare()
