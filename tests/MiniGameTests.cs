@@ -161,3 +161,60 @@ public class MiniGameTests
         Assert.True(GM.gm.shopm.justEnoughPack1.activeSelf);
     }
 }
+
+public class MiniGameStoryTests
+{
+    [Fact]
+    public void InstantUnlockClearsEachStoryGameAndTheStoryGoesOnWithItsBubble()
+    {
+        Play.StartAt("Games", before: () => PlayerPrefs.SetInt("GEMS", 10));
+        GM.gm._rewardPercStoryModeMiniGame = 0;
+        foreach (string button in new[] { "UNLOCK IT!", "START BATTLE!", "PLAY CHALLENGE!", "SOLVE IT!" })
+        {
+            Play.UntilButtons("[" + button + " LEVEL 1, YOUR LEVEL 1, EASY]");
+            Play.Click("ButtonOneOption");
+            Play.Click("ButtonInstantUnlock", "OnIstantUnlockButtonClick");
+            Assert.True(GM.gm.sm.panelLevelCleared.activeSelf);
+            Assert.False(GM.gm.mgm.backgroundOverlay.activeSelf);
+            Play.Click("ButtonContinue");
+            Play.Click("RewardLayer");
+            Play.Frames(1f);
+            Play.Click("RewardLayer");
+            Play.Until(() => Game.ChatLines().Contains("mini game: " + button + " LEVEL 1"));
+        }
+        Assert.Equal(6, PlayerPrefs.GetInt("GEMS"));
+        Play.Until(() => Play.LastChat() == "character 1 (avatar): The ship is ready, friend.");
+    }
+
+    [Fact]
+    public void ThePracticePanelOpensOnTheGameInPlayWithItsLevelsAndUpgradeColours()
+    {
+        Play.StartAt("Games", before: () =>
+        {
+            PlayerPrefs.SetInt("GEMS", 1);
+            PlayerPrefs.SetInt("CURRENT_LEVEL_GAME2", 3);
+        });
+        GM.gm._rewardPercStoryModeMiniGame = 0;
+        Play.UntilButtons("[UNLOCK IT! LEVEL 1, YOUR LEVEL 1, EASY]");
+        Play.Click("ButtonOneOption");
+        Play.Click("ButtonInstantUnlock", "OnIstantUnlockButtonClick");
+        Play.Click("ButtonContinue");
+        Play.Click("RewardLayer");
+        Play.Frames(1f);
+        Play.Click("RewardLayer");
+        Play.UntilButtons("[START BATTLE! LEVEL 1, YOUR LEVEL 3, EASY]");
+
+        Play.Click("Settings", "OnPracticeModeClick");
+
+        Assert.Equal(1, GM.gm.sm.panelPractice.GetComponentInChildren<ScrollSnapRect>()._currentPage);
+        Assert.Equal("Level:1/100", GM.gm.mgm.textGame1Level.text);
+        Assert.Equal("Level:3/100", GM.gm.mgm.textGame2Level.text);
+        Assert.Equal(GM.gm.mgm.buttonBuyUpg1.colorNotCovered, GM.gm.mgm.buttonBuyUpg1.GetComponent<UnityEngine.UI.Image>().color);
+        Play.Click("Settings", "OnOverlayCancelClick");
+        PlayerPrefs.SetInt("GEMS", 4);
+        Play.Click("Settings", "OnPracticeModeClick");
+        Assert.Equal(GM.gm.mgm.buttonBuyUpg1.colorCovered, GM.gm.mgm.buttonBuyUpg1.GetComponent<UnityEngine.UI.Image>().color);
+        Assert.Equal(GM.gm.mgm.buttonBuyUpg2.colorCovered, GM.gm.mgm.buttonBuyUpg2.GetComponent<UnityEngine.UI.Image>().color);
+        Assert.Equal(GM.gm.mgm.buttonBuyUpg3.colorCovered, GM.gm.mgm.buttonBuyUpg3.GetComponent<UnityEngine.UI.Image>().color);
+    }
+}
