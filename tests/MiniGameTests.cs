@@ -98,6 +98,7 @@ public class MiniGameTests
         Play.PlayDexterity(true);
 
         Assert.Equal("COMPLETED", dgm.textScore.text);
+        Assert.True(dgm.GetComponent<AudioSource>().timesPlayed >= 4, "a sound for each good bounce");
         Assert.Equal(2, PlayerPrefs.GetInt("CURRENT_LEVEL_GAME3"));
         Assert.True(GM.gm.cm._rewardLayer.activeSelf);
         Assert.True(GM.gm.cm.rewardSkillUpgradePanel.activeSelf);
