@@ -108,9 +108,10 @@ public static class Game
             if (triggers.Skip(typingShown).Contains("FadeIn")) Engine.Print("  (typing...)");
             typingShown = triggers.Count;
         }
-        foreach (string change in State().Split('\n').Except(lastState.Split('\n')))
+        string state = State();
+        foreach (string change in state.Split('\n').Except(lastState.Split('\n')))
             Engine.Print("[" + change + "]");
-        lastState = State();
+        lastState = state;
         foreach (GameObject bubble in Chat())
             if (seen.Add(bubble)) Engine.Print("[chat] " + Bubble(bubble));
         string buttons = Buttons();

@@ -73,9 +73,9 @@ public class CurrencyManager : MonoBehaviour
             CheckPlayerUnlockNewSkillFromStory();
             showSkillUpgrade = false;
         }
+		GM.gm._rewardPercGem = GM.gm.mgm.miniGameFromStory ? GM.gm._rewardPercStoryModeMiniGame : 100 - GM.gm._rewardPercPotion;
 		// Random.Range with ints excludes the upper bound, so this yields 1 to 99. A threshold of
 		// 100 therefore always picks gems, and 0 never does.
-		GM.gm._rewardPercGem = GM.gm.mgm.miniGameFromStory ? GM.gm._rewardPercStoryModeMiniGame : 100 - GM.gm._rewardPercPotion;
 		int randomReward = Random.Range(1, 100);
 		if (showReward)
 		{

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 using EZ_Pooling;
@@ -32,9 +31,12 @@ public class OptionButtonClick : MonoBehaviour
         tm.buttonRight.SetActive(false);
         GM.gm.tut.HideTutorialFingers();
 
-        tm.currentLine = Array.IndexOf(tm.textLines, "%" + (isLeftButton ? tm.leftButtonChapter : tm.rightButtonChapter));
-        tm.currentChapter = tm.currentLine;
-        PlayerPrefs.SetInt("SAVED_CHAPTER_" + GM.gm.storyID, tm.currentLine);
+        // currentLine stands on the right button's jump line; the left one's is two lines above.
+        if (isLeftButton)
+        {
+            tm.currentLine -= 2;
+        }
+        tm.LoadGoToChapter();
         tm.CallWaitGifNextFromButtonClick();
     }
 }

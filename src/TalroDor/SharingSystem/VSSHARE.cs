@@ -7,22 +7,15 @@ namespace TalroDor.SharingSystem
     /// Screenshot sharing: takes the screenshot, shows its button, then hands the file to the
     /// device's share sheet. Sits on the object that holds the screenshot button.
     /// </summary>
-    public class VSSHARE : MonoBehaviour
+    public class VSSHARE : Singleton<VSSHARE>
     {
-        static VSSHARE instance;
-
         public GameObject buttonScreenshot;
         public string screenshotName = "screenshot.png";
         public string shareText = "Look where I am in the story!";
 
-        void Awake()
-        {
-            instance = this;
-        }
-
         static string ScreenshotPath
         {
-            get { return Path.Combine(Application.persistentDataPath, instance.screenshotName); }
+            get { return Path.Combine(Application.persistentDataPath, Instance.screenshotName); }
         }
 
         public static void DOTakeScreenShot()
@@ -32,7 +25,7 @@ namespace TalroDor.SharingSystem
 
         public static void DOOpenScreenshotButton()
         {
-            instance.buttonScreenshot.SetActive(true);
+            Instance.buttonScreenshot.SetActive(true);
         }
 
         /// <summary>
@@ -45,11 +38,11 @@ namespace TalroDor.SharingSystem
             intent.Call<AndroidJavaObject>("setAction", intentClass.GetStatic<string>("ACTION_SEND"));
             AndroidJavaObject uri = new AndroidJavaClass("android.net.Uri").CallStatic<AndroidJavaObject>("parse", "file://" + ScreenshotPath);
             intent.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_STREAM"), uri);
-            intent.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), instance.shareText);
+            intent.Call<AndroidJavaObject>("putExtra", intentClass.GetStatic<string>("EXTRA_TEXT"), Instance.shareText);
             intent.Call<AndroidJavaObject>("setType", "image/png");
             AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity");
             activity.Call("startActivity", intentClass.CallStatic<AndroidJavaObject>("createChooser", intent, "Share"));
-            instance.buttonScreenshot.SetActive(false);
+            Instance.buttonScreenshot.SetActive(false);
         }
     }
 }

@@ -25,8 +25,8 @@ namespace TalroDor.UI
         /// </summary>
         public void DOAnimIN()
         {
-            textLast.SetAlphaZero();
-            textBest.SetAlphaZero();
+            textLast.SetAlpha(0f);
+            textBest.SetAlpha(0f);
             textLast.DOFade(1f, .5f);
             textBest.DOFade(1f, .5f);
         }
@@ -46,16 +46,6 @@ namespace TalroDor.UI
         public void HideVerySimpleShare()
         {
             buttonShare.SetActive(false);
-        }
-    }
-
-    static class TextAlpha
-    {
-        public static void SetAlphaZero(this Text text)
-        {
-            Color c = text.color;
-            c.a = 0f;
-            text.color = c;
         }
     }
 }

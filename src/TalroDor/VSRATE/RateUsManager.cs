@@ -6,28 +6,21 @@ namespace TalroDor.VSRATE
     /// The rating windows: shown or hidden from the buttons, the store page and the feedback
     /// e-mail. Sits on the object that holds the windows.
     /// </summary>
-    public class RateUsManager : MonoBehaviour
+    public class RateUsManager : Singleton<RateUsManager>
     {
-        static RateUsManager instance;
-
         public GameObject rateUsWindows;
         public string storeURL = "market://details?id=";
         public string email = "support@example.com";
         public string emailSubject = "Feedback";
 
-        void Awake()
-        {
-            instance = this;
-        }
-
         public static void ShowRateUs(bool show)
         {
-            instance.rateUsWindows.SetActive(show);
+            Instance.rateUsWindows.SetActive(show);
         }
 
         public static bool RateUsIsVisible()
         {
-            return instance.rateUsWindows.activeSelf;
+            return Instance.rateUsWindows.activeSelf;
         }
 
         public static void ShowRateUsWindows()
@@ -42,12 +35,12 @@ namespace TalroDor.VSRATE
 
         public static void OpenRateUsURL()
         {
-            Application.OpenURL(instance.storeURL + Application.identifier);
+            Application.OpenURL(Instance.storeURL + Application.identifier);
         }
 
         public static void SendEmail()
         {
-            Application.OpenURL("mailto:" + instance.email + "?subject=" + System.Uri.EscapeDataString(instance.emailSubject));
+            Application.OpenURL("mailto:" + Instance.email + "?subject=" + System.Uri.EscapeDataString(Instance.emailSubject));
         }
     }
 }
