@@ -19,9 +19,7 @@ public class MiniGameTests
         Play.Click("ButtonContinue");
         if (GM.gm.cm._rewardLayer.activeSelf)
         {
-            Play.Click("RewardLayer");
-            Play.Frames(1f);
-            Play.Click("RewardLayer");
+            Play.CollectReward();
         }
     }
 
@@ -146,9 +144,7 @@ public class MiniGameTests
             Play.Click("ButtonInstantUnlock", "OnIstantUnlockButtonClick");
             Assert.Equal(2, PlayerPrefs.GetInt(keys[game - 1]));
             Assert.True(GM.gm.cm._rewardLayer.activeSelf);
-            Play.Click("RewardLayer");
-            Play.Frames(1f);
-            Play.Click("RewardLayer");
+            Play.CollectReward();
             Play.Click("MiniGames", "OnCloseMiniGameClick");
             Play.Click("Settings", "OnOverlayCancelClick");
         }
@@ -178,9 +174,7 @@ public class MiniGameStoryTests
             Assert.True(GM.gm.sm.panelLevelCleared.activeSelf);
             Assert.False(GM.gm.mgm.backgroundOverlay.activeSelf);
             Play.Click("ButtonContinue");
-            Play.Click("RewardLayer");
-            Play.Frames(1f);
-            Play.Click("RewardLayer");
+            Play.CollectReward();
             Play.Until(() => Game.ChatLines().Contains("mini game: " + button + " LEVEL 1"));
         }
         Assert.Equal(6, PlayerPrefs.GetInt("GEMS"));
@@ -200,9 +194,7 @@ public class MiniGameStoryTests
         Play.Click("ButtonOneOption");
         Play.Click("ButtonInstantUnlock", "OnIstantUnlockButtonClick");
         Play.Click("ButtonContinue");
-        Play.Click("RewardLayer");
-        Play.Frames(1f);
-        Play.Click("RewardLayer");
+        Play.CollectReward();
         Play.UntilButtons("[START BATTLE! LEVEL 1, YOUR LEVEL 3, EASY]");
 
         Play.Click("Settings", "OnPracticeModeClick");

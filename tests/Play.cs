@@ -87,6 +87,14 @@ public static class Play
         Assert.Empty(Engine.errors);
     }
 
+    /// <summary>The reward overlay's two taps: collect, then (once counted up) close.</summary>
+    public static void CollectReward()
+    {
+        Click("RewardLayer");
+        Frames(1f);
+        Click("RewardLayer");
+    }
+
     /// <summary>
     /// Plays the dexterity round under way as a player would: taps whenever the middle dot of the
     /// row the ball is heading for does not match the ball (or, to lose, whenever it does).

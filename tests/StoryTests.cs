@@ -103,9 +103,7 @@ public class StoryTests
         Play.StartAt("Gifts");
         Play.UntilButtons("[Take the gift!]");
         Play.Click("ButtonOneOption");
-        Play.Click("RewardLayer");
-        Play.Frames(1f);
-        Play.Click("RewardLayer");
+        Play.CollectReward();
         Play.UntilButtons("[Continue after video!]");
 
         Play.Click("ButtonOneOption");
