@@ -78,10 +78,11 @@ public class MiniGameManager : MonoBehaviour
 
     /// <summary>
     /// The mini game button shows what to do, the level asked for, the player's level in that
-    /// game and the game's picture.
+    /// game and the game's picture, read again from the story's line (practice changes the fields).
     /// </summary>
     public void NameTheMiniGameButton()
     {
+        DecideWhichMiniGame();
         int skill = SkillLevel(miniGameNumber);
         GM.gm.buttonGameTextLeft.text = MiniGameString(miniGameNumber);
         GM.gm.buttonGameTextRight.text = "LEVEL " + miniGameLevel;

@@ -47,6 +47,21 @@ public class MiniGameTests
     }
 
     [Fact]
+    public void BackFromPracticeTheStoryButtonNamesOpensAndPricesTheStorysOwnGame()
+    {
+        Play.StartAt("Games", before: () => { PlayerPrefs.SetInt("GEMS", 10); PlayerPrefs.SetInt("CURRENT_LEVEL_GAME3", 4); });
+        Play.UntilButtons("[UNLOCK IT! LEVEL 1, YOUR LEVEL 1, EASY]");
+        OpenPractice("3");
+        Play.Click("MiniGames", "OnCloseMiniGameClick");
+        Play.Click("Settings", "OnOverlayCancelClick");
+
+        OpenStoryMiniGame("[UNLOCK IT! LEVEL 1, YOUR LEVEL 1, EASY]");
+        Assert.True(GM.gm.mgm._lockPickGame.activeSelf && !GM.gm.mgm._dexterityGame.activeSelf);
+        Play.Click("ButtonInstantUnlock", "OnIstantUnlockButtonClick");
+        Assert.Equal(9, PlayerPrefs.GetInt("GEMS"));
+    }
+
+    [Fact]
     public void WinningTheDexterityGameInTheStoryGivesItsRewardOnceAndTheStoryGoesOn()
     {
         Play.StartAt("Games", before: () => PlayerPrefs.SetInt("GEMS", 10));
