@@ -13,6 +13,7 @@ public class TutorialManager : MonoBehaviour
 
     public void CheckTutorialLine()
     {
+        tutorialOn = tutorialOn && GM.gm.tm.currentLine <= tutorialEndLine;
         if (!tutorialOn)
         {
             return;

@@ -175,4 +175,15 @@ public class StoryFlowTests
         Play.Click("ButtonOneOption");
         Assert.False(GM.gm.tut.fingerOneOption.activeSelf);
     }
+
+    [Fact]
+    public void PastItsEndLineTheTutorialIsOffAndNoFingerComesBack()
+    {
+        Play.StartAt("Gifts");
+        Play.UntilButtons("[Take the gift!]");
+        Play.Click("Settings", "OnPracticeModeClick");
+        Play.Click("Settings", "OnOverlayCancelClick");
+        Assert.False(GM.gm.tut.fingerOneOption.activeSelf);
+        Assert.False(GM.gm.tut.tutorialOn);
+    }
 }
