@@ -47,6 +47,7 @@ public class JumpBackInStory : MonoBehaviour {
             firstLinkPosition = 0;
         }
         
+        PlayerPrefs.SetInt("IS_WAITING_" + GM.gm.storyID, 0);
         // Reloading the scene makes the story restart from the newly saved line.
         SceneManager.LoadScene("Sceene1");
     }

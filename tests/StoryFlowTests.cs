@@ -141,6 +141,28 @@ public class StoryFlowTests
     }
 
     [Fact]
+    public void JumpingBackDuringAWaitStaysAtTheChoiceAndFollowsTheOneClicked()
+    {
+        Play.Start();
+        Play.UntilButtons("[Follow Voltar] [Walk the cliffs]");
+        Play.Click("ButtonLeft");
+        Play.UntilButtons("[What's your name?]");
+        Play.Click("ButtonOneOption");
+        Play.Click("ButtonNameOk");
+        Play.Until(() => tm.waitBox.activeSelf);
+
+        Play.Click("Panel_SpeechMe(Clone)", "OnClickMessageMe");
+        Play.Click("panelJumpBackInStory", "OnClickPanelYes");
+        Play.UntilButtons("[Follow Voltar] [Walk the cliffs]");
+        SetTime("NOTIFICATION_SET_TIME", TimeSpan.FromSeconds(-1));
+        Play.Frames(8f);
+        Assert.Equal("[Follow Voltar] [Walk the cliffs]", Game.Buttons());
+        Play.Click("ButtonRight");
+        Assert.Equal("me: Walk the cliffs", Play.LastChat());
+        Play.UntilButtons("[Jump] [Climb back]");
+    }
+
+    [Fact]
     public void LoadPreviousShowsTheMessagesOfTheSavedLanguage()
     {
         Play.Start();
