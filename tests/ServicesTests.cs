@@ -16,6 +16,7 @@ public class ServicesTests
         Assert.Equal("YOUR_LEADERBOARD_ID_LEVELS", LeaderboardManager.LEADERBOARDID);
         Assert.True(LeaderboardManager.LEADERBOARD_INIT_IS_INITIALIZED && Social.localUser.authenticated);
         Assert.Null(Game.Find("LeaderboardInit"));
+        Assert.Equal("Open Leaderboard", Game.Find("LeaderboardLabel").GetComponent<UnityEngine.UI.Text>().text);
 
         PlayerPrefs.SetInt("CURRENT_LEVEL_GAME3", 4);
         PlayerPrefs.SetInt("GEMS", 12);
