@@ -27,7 +27,10 @@ public static class Game
     {
         PlayerPrefs.SetPath(prefsPath);
         Application.persistentDataPath = Path.GetDirectoryName(Path.GetFullPath(prefsPath));
-        oneSignal = new OneSignalRestServer(OneSignalAppId, OneSignalRestKey);
+        // The game reads the REST key from the environment; this host's key is the default.
+        string restKey = Environment.GetEnvironmentVariable("ONESIGNAL_REST_API_KEY") ?? OneSignalRestKey;
+        Environment.SetEnvironmentVariable("ONESIGNAL_REST_API_KEY", restKey);
+        oneSignal = new OneSignalRestServer(OneSignalAppId, restKey);
         UnityWebRequest.ClearHosts();
         UnityWebRequest.AddHost("onesignal.com", oneSignal);
         Sceene1.withRobot = robot;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.Networking;
 using System.Collections;
@@ -14,7 +15,9 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
 {
     private string app_id = "YOUR_ONESIGNAL_APP_ID";
     private string googleProject_id = "YOUR_GOOGLE_PROJECT_ID";
-    private string restAPI_key = "YOUR_ONESIGNAL_REST_API_KEY";
+    // The REST key is the account's admin key, so the build holds none: it comes from the
+    // ONESIGNAL_REST_API_KEY setting of the environment the game runs in.
+    private string restAPI_key = Environment.GetEnvironmentVariable("ONESIGNAL_REST_API_KEY");
     public int notificationDelaySecs;
     public string notificationMessage;
     public static string oneSignalDebugMessage;
@@ -61,15 +64,16 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
                 notification["include_player_ids"] = new List<string> { userId };
 
                 // send_after is the current UTC time plus notificationDelaySecs, written with the
-                // "U" full date/time pattern. Example: a delay of 3600 schedules the push one hour
-                // ahead.
-                notification["send_after"] = (System.DateTime.Now.ToUniversalTime().AddSeconds(notificationDelaySecs)).ToString("U"); ;
+                // invariant culture's "U" full date/time pattern. Example: a delay of 3600 schedules
+                // the push one hour ahead.
+                notification["send_after"] = (System.DateTime.Now.ToUniversalTime().AddSeconds(notificationDelaySecs)).ToString("U", CultureInfo.InvariantCulture); ;
 
                 OneSignal.PostNotification(notification, (responseSuccess) =>
                 {
                     oneSignalDebugMessage = Json.Serialize(responseSuccess);
                 }, (responseFailure) =>
                 {
+                    oneSignalDebugMessage = Json.Serialize(responseFailure);
                 });
 
                 // The id of the push posted above is not stored; only the cycle started here
@@ -85,7 +89,7 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
         {
             if (pushToken != null)
             {
-                string time = (System.DateTime.Now.ToUniversalTime().AddSeconds(notificationDelaySecs)).ToString("U");
+                string time = (System.DateTime.Now.ToUniversalTime().AddSeconds(notificationDelaySecs)).ToString("U", CultureInfo.InvariantCulture);
 
                 // Uses notificationDelayedMessage1 rather than notificationMessage, with the same
                 // UTC send time.
@@ -203,7 +207,7 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
             {
                 if (pushToken != null)
                 {
-                    string time1 = (System.DateTime.Now.ToUniversalTime().AddSeconds(notificationDelayedSecs1)).ToString("U");
+                    string time1 = (System.DateTime.Now.ToUniversalTime().AddSeconds(notificationDelayedSecs1)).ToString("U", CultureInfo.InvariantCulture);
 
                     // Post1 stores the new id in slot 1, which the next cycle deletes.
                     StartCoroutine(Post1("https://onesignal.com/api/v1/notifications", "{\n\t\"app_id\" : \"" + app_id + "\",\n\t\"contents\" : { \"en\" : \"" + notificationDelayedMessage1 + "\" },\n\t\"include_player_ids\" : [\"" + userId + "\"],\n\t\"send_after\" : \"" + time1 + "\"\n}"));
@@ -225,6 +229,7 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
         request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
         request.SetRequestHeader("Authorization", "Basic " + restAPI_key);
         yield return request.Send();
+        request.Dispose();
     }
 
     IEnumerator Delete2(string url, string bodyJsonString)
@@ -267,6 +272,7 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
 
             PlayerPrefs.SetString("NOTIFICATION_ID_1", n_ID);
         }
+        request.Dispose();
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -80,6 +81,9 @@ public class ServicesTests
     [Fact]
     public void NotificationsAreRescheduledOnResumeAndQuitAndLocalOnesFollowPauses()
     {
+        // A deployment's own REST key, on a device with a non-English culture.
+        Environment.SetEnvironmentVariable("ONESIGNAL_REST_API_KEY", "this-deployments-key");
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Play.Start();
         Play.Until(() => GM.gm.tm.typeOfLineAfter == "Speech" && GM.gm.tm.typeOfLine == "Speech");
         Assert.Contains("[onesignal] initialised", Play.output.ToString());
@@ -91,7 +95,7 @@ public class ServicesTests
         string first = PlayerPrefs.GetString("NOTIFICATION_ID_1");
         var posted = Game.oneSignal.Scheduled.Single(n => n.id == first);
         Assert.Equal("Voltar is waiting for you", posted.message);
-        Assert.True(Math.Abs((DateTime.Parse(posted.sendAfter) - DateTime.UtcNow.AddHours(2)).TotalMinutes) < 1);
+        Assert.True(Math.Abs((DateTime.ParseExact(posted.sendAfter, "U", CultureInfo.InvariantCulture) - DateTime.UtcNow.AddHours(2)).TotalMinutes) < 1);
 
         Engine.ApplicationPause(true);
         Assert.Empty(NotificationManager.Pending);
@@ -112,6 +116,7 @@ public class ServicesTests
         Play.Frames(2.5f);
         Assert.Single(Game.oneSignal.Scheduled);
         Assert.Empty(NotificationManager.Pending);
+        Environment.SetEnvironmentVariable("ONESIGNAL_REST_API_KEY", null);
     }
 }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -34,6 +35,7 @@ public class StoryFlowTests
     [Fact]
     public void AWaitHoldsTheStoryPostsTheNextLineAndEndsWhenItsTimeIsUp()
     {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         Play.StartAt("Market");
         Play.UntilButtons("[What's your name?]");
         Play.Click("ButtonOneOption");
@@ -41,6 +43,7 @@ public class StoryFlowTests
         Play.Until(() => tm.waitBox.activeSelf);
         Assert.False(tm.buttonLeft.GetComponent<UnityEngine.UI.Image>().enabled);
         Assert.Equal("*3Voltar! You are late again.", Game.oneSignal.Scheduled.Single().message);
+        DateTime.ParseExact(Game.oneSignal.Scheduled.Single().sendAfter, "U", CultureInfo.InvariantCulture);
 
         SetTime("NOTIFICATION_SET_LASTACTIVE_TIME", TimeSpan.FromMinutes(-2));
         Play.Frames(3f);

@@ -27,7 +27,7 @@ namespace UnityEngine.Networking
 
     public class DownloadHandlerBuffer : DownloadHandler { }
 
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         public string url { get; set; }
         public string method { get; set; }
@@ -42,6 +42,9 @@ namespace UnityEngine.Networking
         public UnityWebRequest(string url, string method) { this.url = url; this.method = method; }
 
         public void SetRequestHeader(string name, string value) { headers.Add(new KeyValuePair<string, string>(name, value)); }
+
+        /// <summary>Releases the request's handlers, as the engine frees their native memory.</summary>
+        public void Dispose() { uploadHandler = null; downloadHandler = null; }
 
         public static void AddHost(string host, HttpMessageHandler handler) { Routing.hosts[host.ToLowerInvariant()] = handler; }
         public static void ClearHosts() { Routing.hosts.Clear(); }
