@@ -105,6 +105,15 @@ public class LoopFinderRobot : MonoBehaviour {
             }
 
 
+            // A path that runs past the last line has met no ending.
+            if (_currentLine >= _numberOfLinesInStory)
+            {
+                badTest = true;
+                BAD_TESTS++;
+                Debug.Log("Story ended without an ending. Bad test count: " + BAD_TESTS + ", at: " + _currentLine);
+                break;
+            }
+
             // Classification may read the next line, so a "%" line must not be the last line.
             DecideTypeOfLine();
 
@@ -357,6 +366,13 @@ public class LoopFinderRobot : MonoBehaviour {
 
     public void CheckIfLineIsChapter()
     {
+        if (_currentLine < 0)
+        {
+            badTest = true;
+            Debug.Log("After go to chapter the defined chapter is not in the story");
+            return;
+        }
+
         DecideTypeOfLine();
 
         if(typeOfLine == "Chapter")
@@ -393,6 +409,7 @@ public class LoopFinderRobot : MonoBehaviour {
             if(typeOfLine == "GoToChapter")
             {
                 JumpToChapter();
+                CheckIfLineIsChapter();
             }
             else
             {

@@ -134,7 +134,7 @@ public class RobotTests
     }
 
     [Fact]
-    public void AChapterThatDoesNotEndInAJumpIsABadTest()
+    public void AChapterWithoutAJumpAJumpToNowhereAndAPathWithoutAnEndingAreBadTests()
     {
         Play.output.GetStringBuilder().Clear();
         Engine.Out = Play.output;
@@ -143,5 +143,14 @@ public class RobotTests
         Engine.Step(.02f);
         Assert.Contains("[log] Chapter came after Chapter without Go to Chapter", Play.output.ToString());
         Assert.Contains("[log] Bad test count: 1, at: 4", Play.output.ToString());
+
+        // A jump to a chapter that is not in the story, and a path that runs out of lines.
+        foreach (string story in new[] { "\n\n%Start\nHello.\n->Nowhere\n", "\n\n%Start\nHello.\n" })
+        {
+            Game.Start(Play.NewSave(), true);
+            GM.gm.tm.textfileStory1 = new TextAsset(story);
+            Engine.Step(.02f);
+            Assert.Contains("Bad test count: 1", Play.output.ToString().Split("[log] Robot started").Last());
+        }
     }
 }
