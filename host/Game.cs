@@ -158,6 +158,8 @@ public static class Game
         if (dgm.player.gameObject.activeInHierarchy)
             lines.Add("dexterity: ball " + dgm.player.GetComponent<TalroDor.SpringPong.DotBase>().color + " at y " + dgm.player.position.y.ToString("0.0")
                 + ", middle up " + (Math.Abs(dgm.dotUpBlue.position.x) < .01f ? "Blue" : "Pink") + " / down " + (Math.Abs(dgm.dotDownPink.position.x) < .01f ? "Pink" : "Blue"));
+        if (GM.gm.mgm._dexterityGame.activeInHierarchy)
+            lines.Add("dexterity menu: " + GM.gm.dexterityGameUIController.textLast.text.Replace("\n", " ") + ", " + GM.gm.dexterityGameUIController.textBest.text);
         lines.Add("buttons: " + Buttons());
         if (tm.loadPreviousMessagesButton.activeInHierarchy) lines.Add("button: [Load previous messages]");
         lines.Add("open: " + string.Join(", ", Engine.SceneObjects

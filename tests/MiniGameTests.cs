@@ -127,9 +127,11 @@ public class MiniGameTests
     [Fact]
     public void PastLevelFiveAMissCostsAHeartAndTheArrowsStayWithinTheLevelsReached()
     {
-        Play.StartAt("Games", before: () => PlayerPrefs.SetInt("CURRENT_LEVEL_GAME3", 7));
+        Play.StartAt("Games", before: () => { PlayerPrefs.SetInt("CURRENT_LEVEL_GAME3", 7); PlayerPrefs.SetInt("DEX_BEST", 3); PlayerPrefs.SetInt("DEX_LAST", 6); });
         PlayerPrefs.SetInt("HEARTHS", 1);
         OpenPractice("3");
+        var ui = UnityEngine.Object.FindObjectOfType<TalroDor.UI.UIController>();
+        Assert.Equal(new[] { "LAST\n6", "LEVEL: 3" }, new[] { ui.textLast.text, ui.textBest.text });
         Assert.True(GM.gm.buttonPreviousDexterity.activeSelf);
         Assert.False(GM.gm.buttonNextDexterity.activeSelf);
         Assert.Equal(11, dgm.point);

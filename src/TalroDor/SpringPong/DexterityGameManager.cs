@@ -127,7 +127,7 @@ namespace TalroDor.SpringPong
                     }
                     else
                     {
-                        textScore.SetAlpha(255f);
+                        textScore.SetAlpha(1f);
                     }
                 }
 
@@ -172,7 +172,7 @@ namespace TalroDor.SpringPong
         {
             UIController ui = FindObjectOfType<TalroDor.UI.UIController>();
             ui.SetBestText(Utils.GetBest());
-            ui.SetBestText(Utils.GetLast());
+            ui.textLast.text = "LAST\n" + Utils.GetLast().ToString();
             ui.DOAnimIN();
         }
 
