@@ -374,7 +374,9 @@ public class TextBoxManager : MonoBehaviour
 		}
 
 		// This this shit is isWaiting is it has to be 1 AND fast mode has to be off
-		if (PlayerPrefs.GetInt("IS_WAITING_" + GM.gm.storyID, 0) == 1)
+		// and the story has to stand on the wait line: when LoadGame restarted live play before
+		// it, Wait() takes the wait up again once it is reached.
+		if (PlayerPrefs.GetInt("IS_WAITING_" + GM.gm.storyID, 0) == 1 && textLines[currentLine].StartsWith("+Wait:"))
 		{
 			isWaiting = true;
 			headerStatusText.GetComponent<Text>().text = string.Empty;
@@ -515,11 +517,11 @@ public class TextBoxManager : MonoBehaviour
 				isWaiting = false;
 				waitBox.SetActive(false);
 			}
-			if (PlayerPrefs.GetInt("IS_WAITING_" + GM.gm.storyID, 0) == 1)
+			if (PlayerPrefs.GetInt("IS_WAITING_" + GM.gm.storyID, 0) == 1 && textLines[currentLine].StartsWith("+Wait:"))
 			{
 				isWaiting = true;
 				// Polling has to restart after resume because the wait state is rebuilt from the
-				// saved flag.
+				// saved flag, once the story stands on the wait line again.
 				InvokeRepeating("CheckTimeDifference", 2.0f, 2.0f);
 			}
 
@@ -1558,12 +1560,11 @@ public class TextBoxManager : MonoBehaviour
 				waitBox.SetActive(false);
 				buttonLeft.GetComponent<Image>().enabled = true;
 				buttonRight.GetComponent<Image>().enabled = true;
-				// NextTextLine runs before CancelInvoke. If the next line is another wait, its
-				// fresh InvokeRepeating is then cancelled by the call below.
+				// CancelInvoke runs before NextTextLine, so that a next line that is another wait
+				// keeps its fresh InvokeRepeating.
+				CancelInvoke("CheckTimeDifference");
 				NextTextLine();
 				SwitchOnTypingGif();
-
-				CancelInvoke("CheckTimeDifference");
 			}
 		}
 	}
@@ -1626,6 +1627,8 @@ public class TextBoxManager : MonoBehaviour
 	//==============================================TypingTime==========================================
 	public void TypingTime()
 	{
+		// The next line's type is only peeked at: NextTextLine reads typeOfLine after this.
+		string typeOfCurrentLine = typeOfLine;
 		currentLine++;
 		DecideTypeOfTextLine();
 
@@ -1666,6 +1669,7 @@ public class TextBoxManager : MonoBehaviour
 		}
 
 		currentLine--;
+		typeOfLine = typeOfCurrentLine;
 	} // TypingTime
 	#region HandleQuestion
 	/// <summary>

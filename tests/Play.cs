@@ -17,13 +17,15 @@ public static class Play
         return Path.Combine(Path.GetTempPath(), "chatstory-" + Guid.NewGuid().ToString("N") + ".json");
     }
 
-    public static string Start(string save = null)
+    /// <summary>Starts on the save; a given story text stands in for story 1's script.</summary>
+    public static string Start(string save = null, string story = null)
     {
         save = save ?? NewSave();
         output.GetStringBuilder().Clear();
         Engine.Out = output;
         Engine.quitRequested = false;
         Game.Start(save, false);
+        if (story != null) GM.gm.tm.textfileStory1 = new TextAsset(story);
         Engine.Step(0.02f);
         return save;
     }

@@ -54,6 +54,14 @@ public class StoryFlowTests
         Play.Until(() => Play.LastChat() == "character 3 (avatar): Voltar! You are late again.");
         Assert.False(tm.waitBox.activeSelf);
         Assert.Equal(0, PlayerPrefs.GetInt("IS_WAITING_1"));
+
+        // A wait right after a wait holds the story too, and ends when its own time is up.
+        Play.Start(story: "\n\n%Start\nHello.\n+Wait:1\n+Wait:1\nAfter.\n+EndOfStory+");
+        Play.Until(() => tm.waitBox.activeSelf);
+        SetTime("NOTIFICATION_SET_TIME", TimeSpan.FromSeconds(-1));
+        Play.Until(() => tm.currentLine == 5 && tm.waitBox.activeSelf);
+        SetTime("NOTIFICATION_SET_TIME", TimeSpan.FromSeconds(-1));
+        Play.Until(() => Play.LastChat().EndsWith("After."));
     }
 
     [Fact]
@@ -93,6 +101,22 @@ public class StoryFlowTests
 
         SetTime("NOTIFICATION_SET_TIME", TimeSpan.FromSeconds(-1));
         Play.Until(() => Play.LastChat() == "character 1 (avatar): Ana, this is Mira. She sells maps.");
+
+        // A wait further down its chapter, over while the game was closed: the chapter plays
+        // again up to the wait, once, and goes on after it.
+        string story = "\n\n%Start\nHello.\nSecond line.\n+Wait:1\nAfter.\n+EndOfStory+";
+        save = Play.Start(story: story);
+        Play.Until(() => tm.waitBox.activeSelf);
+        SetTime("NOTIFICATION_SET_TIME", TimeSpan.FromSeconds(-1));
+        PlayerPrefs.Save();
+        Play.Start(save, story);
+        Engine.ApplicationPause(true);
+        Engine.ApplicationPause(false);
+        Play.Until(() => Play.LastChat().EndsWith("After."));
+        Play.Frames(5f);
+        Assert.Equal(new[] { "Hello.", "Second line.", "After." }, Game.ChatLines().Select(l => l.Substring(l.IndexOf(": ") + 2)));
+        Assert.False(tm.waitBox.activeSelf);
+        Assert.DoesNotContain(Game.oneSignal.Scheduled, n => n.message == "After.");
     }
 
     [Fact]
