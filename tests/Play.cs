@@ -18,13 +18,13 @@ public static class Play
     }
 
     /// <summary>Starts on the save; a given story text stands in for story 1's script.</summary>
-    public static string Start(string save = null, string story = null)
+    public static string Start(string save = null, string story = null, bool robot = false)
     {
         save = save ?? NewSave();
         output.GetStringBuilder().Clear();
         Engine.Out = output;
         Engine.quitRequested = false;
-        Game.Start(save, false);
+        Game.Start(save, robot);
         if (story != null) GM.gm.tm.textfileStory1 = new TextAsset(story);
         Engine.Step(0.02f);
         return save;

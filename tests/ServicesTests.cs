@@ -125,9 +125,7 @@ public class RobotTests
     [Fact]
     public void TheRobotWalksStoryOneAHundredTimes()
     {
-        Play.output.GetStringBuilder().Clear();
-        Engine.Out = Play.output;
-        Game.Start(Play.NewSave(), true);
+        Play.Start(robot: true);
         Play.Until(() => UnityEngine.Object.FindObjectOfType<LoopFinderRobot>() is LoopFinderRobot r && r.GOOD_TESTS == 100, 200f, .5f);
         Assert.Equal(100, Play.output.ToString().Split('\n').Count(l => l == "[log] Good test"));
         Assert.DoesNotContain("Bad test", Play.output.ToString());
@@ -136,21 +134,15 @@ public class RobotTests
     [Fact]
     public void AChapterWithoutAJumpAJumpToNowhereAndAPathWithoutAnEndingAreBadTests()
     {
-        Play.output.GetStringBuilder().Clear();
-        Engine.Out = Play.output;
-        Game.Start(Play.NewSave(), true);
-        GM.gm.tm.textfileStory1 = new TextAsset("\n\n%Start\nHello.\n%Next\nBye.\n+EndOfStory+");
-        Engine.Step(.02f);
+        Play.Start(story: "\n\n%Start\nHello.\n%Next\nBye.\n+EndOfStory+", robot: true);
         Assert.Contains("[log] Chapter came after Chapter without Go to Chapter", Play.output.ToString());
         Assert.Contains("[log] Bad test count: 1, at: 4", Play.output.ToString());
 
         // A jump to a chapter that is not in the story, and a path that runs out of lines.
         foreach (string story in new[] { "\n\n%Start\nHello.\n->Nowhere\n", "\n\n%Start\nHello.\n" })
         {
-            Game.Start(Play.NewSave(), true);
-            GM.gm.tm.textfileStory1 = new TextAsset(story);
-            Engine.Step(.02f);
-            Assert.Contains("Bad test count: 1", Play.output.ToString().Split("[log] Robot started").Last());
+            Play.Start(story: story, robot: true);
+            Assert.Contains("Bad test count: 1", Play.output.ToString());
         }
     }
 }
