@@ -209,7 +209,7 @@ public class TextBoxManager : MonoBehaviour
 				// SAVED_CHAPTER_, the button choice keys and the map keys all hold positions in
 				// this array, so inserting or removing lines in a script moves every saved
 				// position after that point.
-				textLines = (textfileStory1.text.Split('\n'));
+				textLines = textfileStory1.text.Split('\n');
 				textNumberOfLines = textLines.Length;
 				GM.gm.storyID = "1";
 			}
@@ -217,7 +217,7 @@ public class TextBoxManager : MonoBehaviour
 		case "2":
 			if (textfileStory2 != null)
 			{
-				textLines = (textfileStory2.text.Split('\n'));
+				textLines = textfileStory2.text.Split('\n');
 				textNumberOfLines = textLines.Length;
 				GM.gm.storyID = "2";
 			}
@@ -225,7 +225,7 @@ public class TextBoxManager : MonoBehaviour
 		case "3":
 			if (textfileStory3 != null)
 			{
-				textLines = (textfileStory3.text.Split('\n'));
+				textLines = textfileStory3.text.Split('\n');
 				textNumberOfLines = textLines.Length;
 				GM.gm.storyID = "3";
 			}
@@ -233,7 +233,7 @@ public class TextBoxManager : MonoBehaviour
 		case "4":
 			if (textfileStory4 != null)
 			{
-				textLines = (textfileStory4.text.Split('\n'));
+				textLines = textfileStory4.text.Split('\n');
 				textNumberOfLines = textLines.Length;
 				GM.gm.storyID = "4";
 			}
@@ -241,7 +241,7 @@ public class TextBoxManager : MonoBehaviour
 		case "5":
 			if (textfileStory5 != null)
 			{
-				textLines = (textfileStory5.text.Split('\n'));
+				textLines = textfileStory5.text.Split('\n');
 				textNumberOfLines = textLines.Length;
 				GM.gm.storyID = "5";
 			}
@@ -249,7 +249,7 @@ public class TextBoxManager : MonoBehaviour
 		default:
 			if (textfileStory1 != null)
 			{
-				textLines = (textfileStory1.text.Split('\n'));
+				textLines = textfileStory1.text.Split('\n');
 				textNumberOfLines = textLines.Length;
 				GM.gm.storyID = "1";
 			}
@@ -347,7 +347,7 @@ public class TextBoxManager : MonoBehaviour
 		if (PlayerPrefs.GetString("START_TIME_" + GM.gm.storyID) == string.Empty)
 		{
 			messageTimeText.text = DateTime.Today.DayOfWeek.ToString().ToUpper() + ", " + DateTime.Now.ToString("HH:mm");
-			PlayerPrefs.SetString("START_TIME_" + GM.gm.storyID, messageTimeText.text.ToString());
+			PlayerPrefs.SetString("START_TIME_" + GM.gm.storyID, messageTimeText.text);
 		}
 		else
 		{
@@ -373,9 +373,9 @@ public class TextBoxManager : MonoBehaviour
 			GM.gm.sm.SetReadTimeNormal();
 		}
 
-		// This this shit is isWaiting is it has to be 1 AND fast mode has to be off
-		// and the story has to stand on the wait line: when LoadGame restarted live play before
-		// it, Wait() takes the wait up again once it is reached.
+		// A wait goes on only while IS_WAITING is 1 (fast mode has cleared it above) and the story
+		// stands on the wait line: when LoadGame restarted live play before it, Wait() takes the
+		// wait up again once it is reached.
 		if (PlayerPrefs.GetInt("IS_WAITING_" + GM.gm.storyID, 0) == 1 && textLines[currentLine].StartsWith("+Wait:"))
 		{
 			isWaiting = true;
@@ -480,8 +480,7 @@ public class TextBoxManager : MonoBehaviour
 			{
 				NotificationManager.CancelAll();
 
-				// The delay is a fixed 5 seconds, despite the variable name.
-				int randomTimeForNotification = 5;
+				int notificationDelaySecs = 5;
 
 				if (typeOfLineAfter == "Speech")
 				{
@@ -496,7 +495,7 @@ public class TextBoxManager : MonoBehaviour
 						androidLocalNotifications._notificationMessage = textLines[currentLine];
 						lineSent = androidLocalNotifications._notificationMessage;
 
-						androidLocalNotifications._notificationDelayTimeSec = randomTimeForNotification;
+						androidLocalNotifications._notificationDelayTimeSec = notificationDelaySecs;
 						androidLocalNotifications.SimpleNotification();
 					}
 					currentLine--;
@@ -540,7 +539,7 @@ public class TextBoxManager : MonoBehaviour
 	{
 		currentMessages = GM.gm.messagesGrid.GetComponent<RectTransform>().childCount;
 
-		if (currentMessages > 50)
+		if (currentMessages > maxMessages)
 		{
 			GM.gm.messagesGrid.transform.GetChild(currentMessages - 48).gameObject.SetActive(false);
 		}
@@ -1076,31 +1075,31 @@ public class TextBoxManager : MonoBehaviour
 	/// </summary>
 	public void CheckNameInTextLine()
 	{
-		textLine = (textLines[currentLine].ToString()).Replace("+Name+", PlayerPrefs.GetString("USER_NAME", "friend"));
+		textLine = textLines[currentLine].Replace("+Name+", PlayerPrefs.GetString("USER_NAME", "friend"));
 	}
 
 	//==============================================InstantiateTextDescription==========================================
 	public void InstantiateTextDescription()
 	{
 		Transform spawnedTextDescription = null;
-		string fullString = textLines[currentLine].ToString();
-		string firstOfTwo = fullString[1].ToString();
+		string fullString = textLines[currentLine];
+		string character = fullString[1].ToString();
 
 		// A change of speaker forces the avatar variant even inside a block.
 		if (!withOtherAvatar)
 		{
-			if (previousCharacter == firstOfTwo)
+			if (previousCharacter == character)
 			{
 				withOtherAvatar = false;
 			}
 			else if (previousCharacter == string.Empty)
 			{
-				previousCharacter = firstOfTwo;
+				previousCharacter = character;
 				withOtherAvatar = true;
 			}
 			else
 			{
-				previousCharacter = firstOfTwo;
+				previousCharacter = character;
 				withOtherAvatar = true;
 			}
 		}
@@ -1108,9 +1107,9 @@ public class TextBoxManager : MonoBehaviour
 
 		if (withOtherAvatar)
 		{
-			previousCharacter = firstOfTwo;
+			previousCharacter = character;
 
-			switch (firstOfTwo)
+			switch (character)
 			{
 				case "0":
 					spawnedTextDescription = EZ_PoolManager.Spawn(prefabChar0WithAvatar, transform.position, transform.rotation);
@@ -1152,7 +1151,7 @@ public class TextBoxManager : MonoBehaviour
 
 		else
 		{
-			switch (firstOfTwo)
+			switch (character)
 			{
 				case "0":
 					spawnedTextDescription = EZ_PoolManager.Spawn(prefabChar0, transform.position, transform.rotation);
@@ -1300,10 +1299,10 @@ public class TextBoxManager : MonoBehaviour
 		// Reads the two target lines, at +1 and +3 from the "&" line, and leaves currentLine at
 		// +3.
 		currentLine--;
-		string _leftButtonText = (textLines[currentLine].ToString());
+		string _leftButtonText = textLines[currentLine];
 
 		currentLine = currentLine + 2;
-		string _rightButtonText = (textLines[currentLine].ToString());
+		string _rightButtonText = textLines[currentLine];
 
 		string[] leftButtonParts = _leftButtonText.Split('>');
 		string[] rightButtonParts = _rightButtonText.Split('>');
@@ -1317,7 +1316,7 @@ public class TextBoxManager : MonoBehaviour
 	/// </summary>
 	public void GoToChapter()
 	{
-		string _goToChapterText = (textLines[currentLine].ToString());
+		string _goToChapterText = textLines[currentLine];
 		string[] goToChapterParts = _goToChapterText.Split('>');
 		goToChapter = goToChapterParts[1];
 
@@ -1337,14 +1336,14 @@ public class TextBoxManager : MonoBehaviour
 		Transform spawnedImage = EZ_PoolManager.Spawn(prefabImage, transform.position, transform.rotation);
 		spawnedImage.transform.SetParent(grid.transform, false);
 
-		string fullString = textLines[currentLine].ToString();
+		string fullString = textLines[currentLine];
 		string[] setImage = fullString.Split(':');
 		imageName = setImage[1];
 
 
 		Transform panelImageHolder = spawnedImage.transform.Find("Panel_ImageHolder");
 		Transform imageHolder = panelImageHolder.GetChild(0);
-		imageHolder.GetComponentInChildren<Image>().sprite = Resources.Load <Sprite>("Images/" + imageName) as Sprite;
+		imageHolder.GetComponentInChildren<Image>().sprite = Resources.Load<Sprite>("Images/" + imageName);
 
 		// Play sound if SoundFX is on.
 		if (soundFXOn)
@@ -1357,7 +1356,7 @@ public class TextBoxManager : MonoBehaviour
 	//==============================================ChangeBackgroundImage==========================================
 	IEnumerator BlinkAndChangeBackground()
 	{
-		string fullString = textLines[currentLine].ToString();
+		string fullString = textLines[currentLine];
 		string[] setImage = fullString.Split(':');
 		backgroundImageName = setImage[1];
 
@@ -1378,7 +1377,7 @@ public class TextBoxManager : MonoBehaviour
 
 	public void ChangeBackgroundImage()
 	{
-		string fullString = textLines[currentLine].ToString();
+		string fullString = textLines[currentLine];
 		string[] setImage = fullString.Split(':');
 		backgroundImageName = setImage[1];
 
@@ -1392,7 +1391,7 @@ public class TextBoxManager : MonoBehaviour
 	//==============================================UpdateMap==========================================
 	public void UpdateMap()
 	{
-		string fullString = textLines[currentLine].ToString();
+		string fullString = textLines[currentLine];
 		string[] unlockLocation = fullString.Split(':');
 		string locationNumber = unlockLocation[1];
 
@@ -1408,7 +1407,7 @@ public class TextBoxManager : MonoBehaviour
 		Transform spawnedAudio = EZ_PoolManager.Spawn(prefabAudio, transform.position, transform.rotation);
 		spawnedAudio.transform.SetParent(grid.transform, false);
 
-		string fullString = textLines[currentLine].ToString();
+		string fullString = textLines[currentLine];
 		string[] setAudio = fullString.Split(':');
 		audioName = setAudio[1];
 
@@ -1424,7 +1423,7 @@ public class TextBoxManager : MonoBehaviour
 	//==============================================ChangeGameMusic==========================================
 	public void ChangeGameMusic()
 	{
-		string fullString = textLines[currentLine].ToString();
+		string fullString = textLines[currentLine];
 		string[] setMusic = fullString.Split(':');
 		string musicName = setMusic[1];
 
@@ -1435,7 +1434,7 @@ public class TextBoxManager : MonoBehaviour
 	//==============================================GAME OVER Generates String ==========================================
 	public void HandleGameOver()
 	{
-		string fullString = textLines[currentLine].ToString();
+		string fullString = textLines[currentLine];
 		string[] setGameOver = fullString.Split('+');
 		GM.gm.respawnChapter = setGameOver[2];
 
@@ -1446,7 +1445,7 @@ public class TextBoxManager : MonoBehaviour
 	//==============================================Wait==========================================
 	public void Wait()
 	{
-		string fullString = textLines[currentLine].ToString();
+		string fullString = textLines[currentLine];
 		string[] setWait = fullString.Split(':');
 		int.TryParse(setWait[1], out gameWaitSecs);
 
@@ -1500,11 +1499,8 @@ public class TextBoxManager : MonoBehaviour
 		else
 		{
 			DateTime timeNow = DateTime.Now;
-			long temp = Convert.ToInt64(PlayerPrefs.GetString("NOTIFICATION_SET_TIME_" + GM.gm.storyID));
-			long temp2 = Convert.ToInt64(PlayerPrefs.GetString("NOTIFICATION_SET_LASTACTIVE_TIME_" + GM.gm.storyID));
-
-			DateTime setDate = DateTime.FromBinary(temp);
-			DateTime lastActiveDate = DateTime.FromBinary(temp2);
+			DateTime setDate = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("NOTIFICATION_SET_TIME_" + GM.gm.storyID)));
+			DateTime lastActiveDate = DateTime.FromBinary(Convert.ToInt64(PlayerPrefs.GetString("NOTIFICATION_SET_LASTACTIVE_TIME_" + GM.gm.storyID)));
 
 			TimeSpan differenceTime = setDate.Subtract(timeNow);
 			TimeSpan differenceTimeNow = timeNow.Subtract(lastActiveDate);
@@ -1583,7 +1579,7 @@ public class TextBoxManager : MonoBehaviour
 		Transform spawnedWaitFastModeOn = EZ_PoolManager.Spawn(prefabWaitFastModeOn, transform.position, transform.rotation);
 		spawnedWaitFastModeOn.transform.SetParent(grid.transform, false);
 
-		string fullString = textLines[currentLine].ToString();
+		string fullString = textLines[currentLine];
 		string[] setWait = fullString.Split(':');
 
 
@@ -1635,7 +1631,7 @@ public class TextBoxManager : MonoBehaviour
 
 		if (typeOfLine == "Speech")
 		{
-			int lengthOfString = textLines[currentLine].ToString().Length;
+			int lengthOfString = textLines[currentLine].Length;
 
 			if (lengthOfString < 10)
 			{
@@ -1673,20 +1669,20 @@ public class TextBoxManager : MonoBehaviour
 	} // TypingTime
 	#region HandleQuestion
 	/// <summary>
-	/// "+Question$question$a1$…$a5" gives fullString.Length − 2 answers. Example: "+Question$Q$A$B"
+	/// "+Question$question$a1$…$a5" gives questionParts.Length − 2 answers. Example: "+Question$Q$A$B"
 	/// has 2 answers. With more than 5 answers, none of the answer fields are updated.
 	/// </summary>
 	public void HandleQuestion()
 	{
-		string[] fullString = textLines[currentLine].ToString().Split('$');
+		string[] questionParts = textLines[currentLine].Split('$');
 
-		int answers = fullString.Length - 2;
+		int answers = questionParts.Length - 2;
 
-		GM.gm.questionQuestion = fullString[1];
+		GM.gm.questionQuestion = questionParts[1];
 
 		if (answers == 1)
 		{
-			GM.gm.questionAnswer1 = fullString[2];
+			GM.gm.questionAnswer1 = questionParts[2];
 
 			GM.gm.questionAnswer2 = string.Empty;
 			GM.gm.questionAnswer3 = string.Empty;
@@ -1695,8 +1691,8 @@ public class TextBoxManager : MonoBehaviour
 		}
 		if (answers == 2)
 		{
-			GM.gm.questionAnswer1 = fullString[2];
-			GM.gm.questionAnswer2 = fullString[3];
+			GM.gm.questionAnswer1 = questionParts[2];
+			GM.gm.questionAnswer2 = questionParts[3];
 
 			GM.gm.questionAnswer3 = string.Empty;
 			GM.gm.questionAnswer4 = string.Empty;
@@ -1704,29 +1700,29 @@ public class TextBoxManager : MonoBehaviour
 		}
 		if (answers == 3)
 		{
-			GM.gm.questionAnswer1 = fullString[2];
-			GM.gm.questionAnswer2 = fullString[3];
-			GM.gm.questionAnswer3 = fullString[4];
+			GM.gm.questionAnswer1 = questionParts[2];
+			GM.gm.questionAnswer2 = questionParts[3];
+			GM.gm.questionAnswer3 = questionParts[4];
 
 			GM.gm.questionAnswer4 = string.Empty;
 			GM.gm.questionAnswer5 = string.Empty;
 		}
 		if (answers == 4)
 		{
-			GM.gm.questionAnswer1 = fullString[2];
-			GM.gm.questionAnswer2 = fullString[3];
-			GM.gm.questionAnswer3 = fullString[4];
-			GM.gm.questionAnswer4 = fullString[5];
+			GM.gm.questionAnswer1 = questionParts[2];
+			GM.gm.questionAnswer2 = questionParts[3];
+			GM.gm.questionAnswer3 = questionParts[4];
+			GM.gm.questionAnswer4 = questionParts[5];
 
 			GM.gm.questionAnswer5 = string.Empty;
 		}
 		if (answers == 5)
 		{
-			GM.gm.questionAnswer1 = fullString[2];
-			GM.gm.questionAnswer2 = fullString[3];
-			GM.gm.questionAnswer3 = fullString[4];
-			GM.gm.questionAnswer4 = fullString[5];
-			GM.gm.questionAnswer5 = fullString[6];
+			GM.gm.questionAnswer1 = questionParts[2];
+			GM.gm.questionAnswer2 = questionParts[3];
+			GM.gm.questionAnswer3 = questionParts[4];
+			GM.gm.questionAnswer4 = questionParts[5];
+			GM.gm.questionAnswer5 = questionParts[6];
 
 		}
 
@@ -1741,10 +1737,10 @@ public class TextBoxManager : MonoBehaviour
 	/// </summary>
 	public void HandleReward()
 	{
-		string[] fullString = textLines[currentLine].ToString().Split('+');
-		GM.gm.buttonRewardText = fullString[2];
-		GM.gm.rewardCurrency = fullString[3];
-		GM.gm.rewardValue = fullString[4];
+		string[] rewardParts = textLines[currentLine].Split('+');
+		GM.gm.buttonRewardText = rewardParts[2];
+		GM.gm.rewardCurrency = rewardParts[3];
+		GM.gm.rewardValue = rewardParts[4];
 	}
 	#endregion
 
@@ -2094,12 +2090,12 @@ public class TextBoxManager : MonoBehaviour
 	public void LoadTextDescription()
 	{
 		Transform spawnedTextDescription = null;
-		string fullString = textLines[currentLine].ToString();
-		string firstOfTwo = fullString[1].ToString();
+		string fullString = textLines[currentLine];
+		string character = fullString[1].ToString();
 
 		if (withOtherAvatar)
 		{
-			switch (firstOfTwo)
+			switch (character)
 			{
 				case "0":
 					spawnedTextDescription = EZ_PoolManager.Spawn(prefabChar0WithAvatar, transform.position, transform.rotation);
@@ -2138,7 +2134,7 @@ public class TextBoxManager : MonoBehaviour
 		}
 		else
 		{
-			switch (firstOfTwo)
+			switch (character)
 			{
 				case "0":
 					spawnedTextDescription = EZ_PoolManager.Spawn(prefabChar0, transform.position, transform.rotation);
@@ -2209,22 +2205,22 @@ public class TextBoxManager : MonoBehaviour
 
 		string[] leftButtonParts = _leftButtonText.Split('#');
 		string[] rightButtonParts = _rightButtonText.Split('#');
-		string someleftButtonString = leftButtonParts[1];
-		string somerightButtonString = rightButtonParts[1];
+		string leftButtonLabel = leftButtonParts[1];
+		string rightButtonLabel = rightButtonParts[1];
 
-		Transform spawnedButtons = EZ_PoolManager.Spawn(prefabSpeechMe, transform.position, transform.rotation);
-		spawnedButtons.transform.SetParent(grid.transform, false);
+		Transform spawnedSpeechMe = EZ_PoolManager.Spawn(prefabSpeechMe, transform.position, transform.rotation);
+		spawnedSpeechMe.transform.SetParent(grid.transform, false);
 
 		currentLine--;
-		string _leftButtonChapter = (textLines[currentLine].ToString());
+		string _leftButtonChapter = textLines[currentLine];
 
 		currentLine = currentLine + 2;
-		string _rightButtonChapter = (textLines[currentLine].ToString());
+		string _rightButtonChapter = textLines[currentLine];
 
-		string[] leftButtonParts2 = _leftButtonChapter.Split('>');
-		string[] rightButtonParts2 = _rightButtonChapter.Split('>');
-		leftButtonChapter = leftButtonParts2[1];
-		rightButtonChapter = rightButtonParts2[1];
+		string[] leftChapterParts = _leftButtonChapter.Split('>');
+		string[] rightChapterParts = _rightButtonChapter.Split('>');
+		leftButtonChapter = leftChapterParts[1];
+		rightButtonChapter = rightChapterParts[1];
 
 		// At this point currentLine is +3 from the "&" line, which is the position the choice key
 		// is stored under.
@@ -2232,7 +2228,7 @@ public class TextBoxManager : MonoBehaviour
 
 		if (savedButton == 0)
 		{
-			spawnedButtons.gameObject.SetActive(false);
+			spawnedSpeechMe.gameObject.SetActive(false);
 		}
 
 		if (savedButton == 1)
@@ -2241,13 +2237,13 @@ public class TextBoxManager : MonoBehaviour
 			currentLine = indexOfChapterString;
 			currentChapter = currentLine;
 
-			if (someleftButtonString.Contains("$"))
+			if (leftButtonLabel.Contains("$"))
 			{
-				string[] _answers = someleftButtonString.Split('$');
+				string[] _answers = leftButtonLabel.Split('$');
 
 				buttonLeftShortString = _answers[0];
 				buttonLeftLongString = _answers[1];
-				someleftButtonString = buttonLeftShortString;
+				leftButtonLabel = buttonLeftShortString;
 			}
 			else
 			{
@@ -2258,11 +2254,11 @@ public class TextBoxManager : MonoBehaviour
 			// When the label has a long form, the reply shows the long text.
 			if (buttonLeftLongString == string.Empty)
 			{
-				spawnedButtons.GetComponentInChildren<Text>().text = someleftButtonString;
+				spawnedSpeechMe.GetComponentInChildren<Text>().text = leftButtonLabel;
 			}
 			else
 			{
-				spawnedButtons.GetComponentInChildren<Text>().text = buttonLeftLongString;
+				spawnedSpeechMe.GetComponentInChildren<Text>().text = buttonLeftLongString;
 			}
 
 		}
@@ -2274,13 +2270,13 @@ public class TextBoxManager : MonoBehaviour
 			currentLine = indexOfChapterString;
 			currentChapter = currentLine;
 
-			if (somerightButtonString.Contains("$"))
+			if (rightButtonLabel.Contains("$"))
 			{
-				string[] _answers = somerightButtonString.Split('$');
+				string[] _answers = rightButtonLabel.Split('$');
 
 				buttonRightShortString = _answers[0];
 				buttonRightLongString = _answers[1];
-				somerightButtonString = buttonRightShortString;
+				rightButtonLabel = buttonRightShortString;
 			}
 			else
 			{
@@ -2290,11 +2286,11 @@ public class TextBoxManager : MonoBehaviour
 
 			if (buttonRightLongString == string.Empty)
 			{
-				spawnedButtons.GetComponentInChildren<Text>().text = somerightButtonString;
+				spawnedSpeechMe.GetComponentInChildren<Text>().text = rightButtonLabel;
 			}
 			else
 			{
-				spawnedButtons.GetComponentInChildren<Text>().text = buttonRightLongString;
+				spawnedSpeechMe.GetComponentInChildren<Text>().text = buttonRightLongString;
 			}
 		}
 
@@ -2333,9 +2329,9 @@ public class TextBoxManager : MonoBehaviour
 	/// </summary>
 	public void LoadQuestion()
 	{
-		Transform spawnedButtons = EZ_PoolManager.Spawn(GM.gm.tm.prefabSpeechMe, transform.position, transform.rotation);
-		spawnedButtons.transform.SetParent(grid.transform, false);
-		spawnedButtons.GetComponentInChildren<Text>().text = PlayerPrefs.GetString(currentLine.ToString() + "_PLAYER_ANSWER_STRING_" + GM.gm.storyID);
+		Transform spawnedSpeechMe = EZ_PoolManager.Spawn(prefabSpeechMe, transform.position, transform.rotation);
+		spawnedSpeechMe.transform.SetParent(grid.transform, false);
+		spawnedSpeechMe.GetComponentInChildren<Text>().text = PlayerPrefs.GetString(currentLine.ToString() + "_PLAYER_ANSWER_STRING_" + GM.gm.storyID);
 
 		if (PlayerPrefs.GetInt(currentLine + "_ANSWER_" + GM.gm.storyID) == 1)
 		{
@@ -2348,7 +2344,7 @@ public class TextBoxManager : MonoBehaviour
 
 	public void LoadGoToChapter()
 	{
-		string _goToChapterText = (textLines[currentLine].ToString());
+		string _goToChapterText = textLines[currentLine];
 		string[] goToChapterParts = _goToChapterText.Split('>');
 		goToChapter = goToChapterParts[1];
 
@@ -2356,7 +2352,6 @@ public class TextBoxManager : MonoBehaviour
 		int indexOfChapterString = Array.IndexOf(textLines, indexChapterString);
 
 		currentLine = indexOfChapterString;
-		currentChapter = currentLine;
 		currentChapter = currentLine;
 		PlayerPrefs.SetInt("SAVED_CHAPTER_" + GM.gm.storyID, currentLine);
 	}
@@ -2386,13 +2381,13 @@ public class TextBoxManager : MonoBehaviour
 		Transform spawnedImage = EZ_PoolManager.Spawn(prefabImage, transform.position, transform.rotation);
 		spawnedImage.transform.SetParent(grid.transform, false);
 
-		string fullString = textLines[currentLine].ToString();
+		string fullString = textLines[currentLine];
 		string[] setImage = fullString.Split(':');
 		imageName = setImage[1];
 
 		Transform panelImageHolder = spawnedImage.transform.Find("Panel_ImageHolder");
 		Transform imageHolder = panelImageHolder.GetChild(0);
-		imageHolder.GetComponentInChildren<Image>().sprite = Resources.Load<Sprite>("Images/" + imageName) as Sprite;
+		imageHolder.GetComponentInChildren<Image>().sprite = Resources.Load<Sprite>("Images/" + imageName);
 	}
 
 	public void LoadAudio()
@@ -2400,7 +2395,7 @@ public class TextBoxManager : MonoBehaviour
 		Transform spawnedAudio = EZ_PoolManager.Spawn(prefabAudio, transform.position, transform.rotation);
 		spawnedAudio.transform.SetParent(grid.transform, false);
 
-		string fullString = textLines[currentLine].ToString();
+		string fullString = textLines[currentLine];
 		string[] setAudio = fullString.Split(':');
 		audioName = setAudio[1];
 
