@@ -99,11 +99,8 @@ public class CurrencyManager : MonoBehaviour
                 // Example: level 5 gives a base of 8. With coverCostReward 0.5 and showRewardPerc
                 // 0.25, this awards round(8 * 2) = 16 gems. A showRewardPerc of zero makes the
                 // ratio infinite.
-                int rrr = GM.gm.cm.requiredGems[int.Parse(GM.gm.mgm.miniGameLevel) - 1];
-                float fff = (float)rrr;
-                float fffPerc = fff * (coverCostReward / (float)showRewardPerc);
-                float fff2 =  Mathf.Round(fffPerc);
-                _addGems = (int)fff2;
+                int levelGems = GM.gm.cm.requiredGems[int.Parse(GM.gm.mgm.miniGameLevel) - 1];
+                _addGems = (int)Mathf.Round(levelGems * (coverCostReward / showRewardPerc));
                 AddGems ();
 			}
 			else
@@ -399,7 +396,7 @@ public class CurrencyManager : MonoBehaviour
             {
                 i += 1;
             }
-			_currentGemsText.text = "x" + (i).ToString();
+			_currentGemsText.text = "x" + i.ToString();
 			yield return new WaitForSeconds (0.01f);
 		}
         // This pause lets the gem count stay visible before the story moves on to the next line.
