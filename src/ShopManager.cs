@@ -229,20 +229,20 @@ public class ShopManager : MonoBehaviour
     {
         yield return new WaitForSeconds(0.3f);
         // E.g. 12 potions after adding 5 starts the count at 7.
-        int tempDelta = GM.gm.cm._currentHearths - GM.gm.cm._addHearths;
-        while (tempDelta < GM.gm.cm._currentHearths)
+        int shownPotions = GM.gm.cm._currentHearths - GM.gm.cm._addHearths;
+        while (shownPotions < GM.gm.cm._currentHearths)
         {
             // Steps by 3 while at least 3 remain, then by 1, so the count never passes the total.
-            if (tempDelta <= GM.gm.cm._currentHearths - 3)
+            if (shownPotions <= GM.gm.cm._currentHearths - 3)
             {
-                tempDelta += 3;
+                shownPotions += 3;
             }
             else
             {
-                tempDelta++;
+                shownPotions++;
             }
 
-            textNowPotion.text = "x" + tempDelta.ToString();
+            textNowPotion.text = "x" + shownPotions.ToString();
             yield return new WaitForSeconds(0.01f);
         }
 
@@ -496,43 +496,43 @@ public class ShopManager : MonoBehaviour
     {
         yield return new WaitForSeconds(0.3f);
         // E.g. 1200 gems after adding 1000 starts the count at 200.
-        int tempDelta = GM.gm.cm._currentGems - GM.gm.cm._addGems;
-        while (tempDelta < GM.gm.cm._currentGems)
+        int shownGems = GM.gm.cm._currentGems - GM.gm.cm._addGems;
+        while (shownGems < GM.gm.cm._currentGems)
         {
 
             // Gaps of 1000 or more step by 1000, gaps of 100 or more by 100, gaps of 50 or more by
             // 10, and anything smaller by 1, so the count always stops exactly on the total.
-            if (tempDelta <= GM.gm.cm._currentGems - 10000)
+            if (shownGems <= GM.gm.cm._currentGems - 10000)
             {
-                tempDelta += 1000;
+                shownGems += 1000;
             }
             else
             {
-                if (tempDelta <= GM.gm.cm._currentGems - 1000)
+                if (shownGems <= GM.gm.cm._currentGems - 1000)
                 {
-                    tempDelta += 1000;
+                    shownGems += 1000;
                 }
                 else
                 {
-                    if (tempDelta <= GM.gm.cm._currentGems - 100)
+                    if (shownGems <= GM.gm.cm._currentGems - 100)
                     {
-                        tempDelta += 100;
+                        shownGems += 100;
                     }
                     else
                     {
-                        if (tempDelta <= GM.gm.cm._currentGems - 50)
+                        if (shownGems <= GM.gm.cm._currentGems - 50)
                         {
-                            tempDelta += 10;
+                            shownGems += 10;
                         }
                         else
                         {
-                            tempDelta++;
+                            shownGems++;
                         }
                     }
                 }
             }
 
-            textNowGem.text = "x" + tempDelta.ToString();
+            textNowGem.text = "x" + shownGems.ToString();
             yield return new WaitForSeconds(0.01f);
         }
 
@@ -654,15 +654,15 @@ public class ShopManager : MonoBehaviour
         switch (GM.gm.browsedStoryID)
         {
             case "2":
-                GM.gm.mm.storyOverlayStartTitleText.text = "Story of Skullface"; ;
-                GM.gm.mm.startStoryExtraBodyText.text = "Follow Skullface up to the Volcano and  shape his story."; ;
+                GM.gm.mm.storyOverlayStartTitleText.text = "Story of Skullface";
+                GM.gm.mm.startStoryExtraBodyText.text = "Follow Skullface up to the Volcano and  shape his story.";
                 GM.gm.mm.mapStoryStartOverlayAvatar2.SetActive(true);
                 GM.gm.mm.mapStoryStartOverlayAvatar3.SetActive(false);
                 GM.gm.mm.mapStoryStartOverlayAvatar4.SetActive(false);
                 break;
             case "3":
-                GM.gm.mm.storyOverlayStartTitleText.text = "The Invisible Monster"; ;
-                GM.gm.mm.startStoryExtraBodyText.text = "Jump back in time to be part of the history of the Aigian island."; ;
+                GM.gm.mm.storyOverlayStartTitleText.text = "The Invisible Monster";
+                GM.gm.mm.startStoryExtraBodyText.text = "Jump back in time to be part of the history of the Aigian island.";
                 GM.gm.mm.mapStoryStartOverlayAvatar2.SetActive(false);
                 GM.gm.mm.mapStoryStartOverlayAvatar3.SetActive(true);
                 GM.gm.mm.mapStoryStartOverlayAvatar4.SetActive(false);
