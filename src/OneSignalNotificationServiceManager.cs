@@ -66,7 +66,7 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
                 // send_after is the current UTC time plus notificationDelaySecs, written with the
                 // invariant culture's "U" full date/time pattern. Example: a delay of 3600 schedules
                 // the push one hour ahead.
-                notification["send_after"] = (System.DateTime.Now.ToUniversalTime().AddSeconds(notificationDelaySecs)).ToString("U", CultureInfo.InvariantCulture); ;
+                notification["send_after"] = System.DateTime.Now.ToUniversalTime().AddSeconds(notificationDelaySecs).ToString("U", CultureInfo.InvariantCulture);
 
                 OneSignal.PostNotification(notification, (responseSuccess) =>
                 {
@@ -89,7 +89,7 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
         {
             if (pushToken != null)
             {
-                string time = (System.DateTime.Now.ToUniversalTime().AddSeconds(notificationDelaySecs)).ToString("U", CultureInfo.InvariantCulture);
+                string time = System.DateTime.Now.ToUniversalTime().AddSeconds(notificationDelaySecs).ToString("U", CultureInfo.InvariantCulture);
 
                 // Uses notificationDelayedMessage1 rather than notificationMessage, with the same
                 // UTC send time.
@@ -104,8 +104,8 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
         byte[] bodyRaw = Encoding.UTF8.GetBytes(bodyJsonString);
 
 
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(bodyRaw);
-        request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        request.uploadHandler = new UploadHandlerRaw(bodyRaw);
+        request.downloadHandler = new DownloadHandlerBuffer();
         // The OneSignal REST API takes the REST key as a Basic authorization value.
         request.SetRequestHeader("Authorization", "Basic " + restAPI_key);
         request.SetRequestHeader("Content-Type", "application/json");
@@ -114,15 +114,13 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
         // Any status other than 200 leaves the stored id unchanged.
         if (request.responseCode == 200)
         {
-            string str = request.downloadHandler.text.ToString();
-
             // The id is the fourth piece of a split on double quotes. {"id":"abc",...} splits into
             // {, id, :, abc, so the response must start with the id field.
-            string[] my_array = str.Split('"');
-            string n_ID = my_array[3];
+            string[] responseParts = request.downloadHandler.text.Split('"');
+            string notificationId = responseParts[3];
 
             // Overwrites the previous id, so only the latest scheduled push can be cancelled.
-            PlayerPrefs.SetString("NOTIFICATION_ID_1", n_ID);
+            PlayerPrefs.SetString("NOTIFICATION_ID_1", notificationId);
         }
     }
 
@@ -130,10 +128,10 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
     {
         // GetString returns an empty string for a key that was never set, so nothing is deleted
         // before the first post.
-        string spot_ni_id = PlayerPrefs.GetString("NOTIFICATION_ID_1");
-        if (spot_ni_id != string.Empty)
+        string notificationId = PlayerPrefs.GetString("NOTIFICATION_ID_1");
+        if (notificationId != string.Empty)
         {
-            StartCoroutine(Delete("https://onesignal.com/api/v1/notifications/"+ spot_ni_id + "?app_id="+app_id, null));
+            StartCoroutine(Delete("https://onesignal.com/api/v1/notifications/"+ notificationId + "?app_id="+app_id, null));
         }
     }
 
@@ -142,7 +140,7 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
         var request = new UnityWebRequest(url, "DELETE");
 
 
-        request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Authorization", "Basic " + restAPI_key);
         yield return request.Send();
 
@@ -207,7 +205,7 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
             {
                 if (pushToken != null)
                 {
-                    string time1 = (System.DateTime.Now.ToUniversalTime().AddSeconds(notificationDelayedSecs1)).ToString("U", CultureInfo.InvariantCulture);
+                    string time1 = System.DateTime.Now.ToUniversalTime().AddSeconds(notificationDelayedSecs1).ToString("U", CultureInfo.InvariantCulture);
 
                     // Post1 stores the new id in slot 1, which the next cycle deletes.
                     StartCoroutine(Post1("https://onesignal.com/api/v1/notifications", "{\n\t\"app_id\" : \"" + app_id + "\",\n\t\"contents\" : { \"en\" : \"" + notificationDelayedMessage1 + "\" },\n\t\"include_player_ids\" : [\"" + userId + "\"],\n\t\"send_after\" : \"" + time1 + "\"\n}"));
@@ -226,7 +224,7 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
         var request = new UnityWebRequest("https://onesignal.com/api/v1/notifications/" + nID1 + "?app_id=" + app_id, "DELETE");
 
 
-        request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Authorization", "Basic " + restAPI_key);
         yield return request.Send();
         request.Dispose();
@@ -237,7 +235,7 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
         var request = new UnityWebRequest(url, "DELETE");
 
 
-        request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Authorization", "Basic " + restAPI_key);
         yield return request.Send();
     }
@@ -246,7 +244,7 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
         var request = new UnityWebRequest(url, "DELETE");
 
 
-        request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Authorization", "Basic " + restAPI_key);
         yield return request.Send();
     }
@@ -257,20 +255,18 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
         byte[] bodyRaw = Encoding.UTF8.GetBytes(bodyJsonString);
 
 
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(bodyRaw);
-        request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        request.uploadHandler = new UploadHandlerRaw(bodyRaw);
+        request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Authorization", "Basic " + restAPI_key);
         request.SetRequestHeader("Content-Type", "application/json");
         yield return request.Send();
 
         if (request.responseCode == 200)
         {
-            string str = request.downloadHandler.text.ToString();
+            string[] responseParts = request.downloadHandler.text.Split('"');
+            string notificationId = responseParts[3];
 
-            string[] my_array = str.Split('"');
-            string n_ID = my_array[3];
-
-            PlayerPrefs.SetString("NOTIFICATION_ID_1", n_ID);
+            PlayerPrefs.SetString("NOTIFICATION_ID_1", notificationId);
         }
         request.Dispose();
     }
@@ -284,20 +280,18 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
         byte[] bodyRaw = Encoding.UTF8.GetBytes(bodyJsonString);
 
 
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(bodyRaw);
-        request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        request.uploadHandler = new UploadHandlerRaw(bodyRaw);
+        request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Authorization", "Basic " + restAPI_key);
         request.SetRequestHeader("Content-Type", "application/json");
         yield return request.Send();
 
         if (request.responseCode == 200)
         {
-            string str = request.downloadHandler.text.ToString();
+            string[] responseParts = request.downloadHandler.text.Split('"');
+            string notificationId = responseParts[3];
 
-            string[] my_array = str.Split('"');
-            string n_ID = my_array[3];
-
-            PlayerPrefs.SetString("NOTIFICATION_ID_2", n_ID);
+            PlayerPrefs.SetString("NOTIFICATION_ID_2", notificationId);
         }
     }
     IEnumerator Post3(string url, string bodyJsonString)
@@ -306,20 +300,18 @@ public class OneSignalNotificationServiceManager : MonoBehaviour
         byte[] bodyRaw = Encoding.UTF8.GetBytes(bodyJsonString);
 
 
-        request.uploadHandler = (UploadHandler)new UploadHandlerRaw(bodyRaw);
-        request.downloadHandler = (DownloadHandler)new DownloadHandlerBuffer();
+        request.uploadHandler = new UploadHandlerRaw(bodyRaw);
+        request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Authorization", "Basic " + restAPI_key);
         request.SetRequestHeader("Content-Type", "application/json");
         yield return request.Send();
 
         if (request.responseCode == 200)
         {
-            string str = request.downloadHandler.text.ToString();
+            string[] responseParts = request.downloadHandler.text.Split('"');
+            string notificationId = responseParts[3];
 
-            string[] my_array = str.Split('"');
-            string n_ID = my_array[3];
-
-            PlayerPrefs.SetString("NOTIFICATION_ID_3", n_ID);
+            PlayerPrefs.SetString("NOTIFICATION_ID_3", notificationId);
         }
     }
 
