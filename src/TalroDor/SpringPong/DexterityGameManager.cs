@@ -427,7 +427,7 @@ namespace TalroDor.SpringPong
                 // ccFirst for blue, ccSecond for pink.
                 if (player.transform.position.y > 0)
                 {
-                    t = (Transform)Instantiate(ExplosionPrefabWorldUp.transform);
+                    t = Instantiate(ExplosionPrefabWorldUp.transform);
                     t.position = new Vector3(player.position.x, player.position.y + 1, -1);
 
                     if (currentColorUp != DotColor.Blue)
@@ -441,7 +441,7 @@ namespace TalroDor.SpringPong
                 }
                 else
                 {
-                    t = (Transform)Instantiate(ExplosionPrefabWorldDown.transform);
+                    t = Instantiate(ExplosionPrefabWorldDown.transform);
                     t.position = new Vector3(player.position.x, player.position.y - .5f, -1);
 
                     if (currentColorDown != DotColor.Blue)
@@ -555,7 +555,7 @@ namespace TalroDor.SpringPong
 
             // Sends the ball away from the centre on its own side, to three times the bounce
             // height, over twice the bounce time.
-            player.DOMoveY(Mathf.Sign(player.transform.position.y) * Mathf.Abs((dotUpPink.position.y - decal)) * 3f,
+            player.DOMoveY(Mathf.Sign(player.transform.position.y) * Mathf.Abs(dotUpPink.position.y - decal) * 3f,
                 timeToMoveFromTopToBottom * 2f).SetEase(Ease.Linear);
 
             textScore.DOFade(0f, timeToMoveFromTopToBottom * 1.5f);

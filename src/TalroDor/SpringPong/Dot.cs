@@ -17,8 +17,7 @@ namespace TalroDor.SpringPong
 
             name = dotPos.ToString() + "_" + color.ToString();
 
-            // Relies on GM.gm being set before this Awake runs.
-            DexterityGameManager gm = GM.gm.dexterityGameManager;
+            // gm, set by DotBase.Awake, relies on GM.gm being set before this Awake runs.
             if (color == DotColor.Blue)
             {
                 GetComponent<SpriteRenderer>().color = gm.colorBlue;
