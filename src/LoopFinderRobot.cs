@@ -75,11 +75,9 @@ public class LoopFinderRobot : MonoBehaviour {
             }
 
 
-            int saveNumber = _currentLine;
-
             // Each visited line is marked in PlayerPrefs. Revisits count as duplicates, and 2000
             // of them stop the walk so a loop in the story cannot run forever.
-            if (PlayerPrefs.GetInt("SAVEDLINE_ROBOT_" + saveNumber) == 1)
+            if (PlayerPrefs.GetInt("SAVEDLINE_ROBOT_" + _currentLine) == 1)
             {
                 Debug.Log("Duplicate line: " + _currentLine);
                 duplicateNumbers++;
@@ -92,7 +90,7 @@ public class LoopFinderRobot : MonoBehaviour {
                 break;
             }
 
-            PlayerPrefs.SetInt("SAVEDLINE_ROBOT_" + saveNumber, 1);
+            PlayerPrefs.SetInt("SAVEDLINE_ROBOT_" + _currentLine, 1);
 
             
 
@@ -349,11 +347,9 @@ public class LoopFinderRobot : MonoBehaviour {
     /// </summary>
     public void JumpToChapter()
     {
-        string textBeforeChoose = "" + _storyByLines[_currentLine];
+        string[] jumpLineParts = _storyByLines[_currentLine].Split('>');
 
-        string[] lineSplitBackslash = textBeforeChoose.Split('>');
-
-        string chapter = lineSplitBackslash[1];
+        string chapter = jumpLineParts[1];
 
 
         string searchingFor = "%" + chapter;
