@@ -621,10 +621,10 @@ public class SettingsController : MonoBehaviour {
     /// which gives "Level:1/100".
     /// </summary>
     public void TextMiniGameLevel() {
-        GM.gm.mgm.textGame1Level.text = "Level:" + PlayerPrefs.GetInt("MAX_LEVEL_GAME1", 1) + "/100"; // puzzle
-        GM.gm.mgm.textGame2Level.text = "Level:" + PlayerPrefs.GetInt("CURRENT_LEVEL_GAME2", 1) + "/100"; // lock
-        GM.gm.mgm.textGame3Level.text = "Level:" + PlayerPrefs.GetInt("CURRENT_LEVEL_GAME3", 1) + "/100"; // dagger
-        GM.gm.mgm.textGame4Level.text = "Level:" + PlayerPrefs.GetInt("CURRENT_LEVEL_GAME4", 1) + "/100"; // dexterity
+        GM.gm.mgm.textGame1Level.text = "Level:" + PlayerPrefs.GetInt("MAX_LEVEL_GAME1", 1) + "/100"; // lock
+        GM.gm.mgm.textGame2Level.text = "Level:" + PlayerPrefs.GetInt("CURRENT_LEVEL_GAME2", 1) + "/100"; // dagger
+        GM.gm.mgm.textGame3Level.text = "Level:" + PlayerPrefs.GetInt("CURRENT_LEVEL_GAME3", 1) + "/100"; // dexterity
+        GM.gm.mgm.textGame4Level.text = "Level:" + PlayerPrefs.GetInt("CURRENT_LEVEL_GAME4", 1) + "/100"; // puzzle
     }
 
     /// <summary>
