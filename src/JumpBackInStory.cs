@@ -21,7 +21,7 @@ public class JumpBackInStory : MonoBehaviour {
     public void OnClickJumpBackInStoryYes()
     {
         GM.gm.sm.PlayClickSoundOnClick();
-        buttonText = (this.gameObject.GetComponentInChildren<Text>().text).ToString();
+        buttonText = this.gameObject.GetComponentInChildren<Text>().text;
         // Markers are stored as "&1#" or "&2#" followed by the button text, or by "short$long" where
         // the reply shows the long text. -1 means the marker isn't found, and a match at index 0 is
         // also ignored by the checks below.
