@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using TalroDor.UI;
 
 namespace TalroDor.SpringPong
 {
@@ -73,11 +72,7 @@ namespace TalroDor.SpringPong
             DexterityGameManager dgm = GM.gm.dexterityGameManager;
             dgm.player.position = new Vector3(0f, 0f, dgm.player.position.z);
             dgm.isStarted = false;
-
-            UIController ui = Object.FindObjectOfType<UIController>();
-            ui.textLast.text = "LAST\n" + GetLast().ToString();
-            ui.textBest.text = "LEVEL: " + GetBest().ToString();
-            ui.DOAnimIN();
+            dgm.StartTheUI();
 
             HandleDexArrows();
         }
